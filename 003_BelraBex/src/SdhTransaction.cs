@@ -4,15 +4,9 @@ using System.Data.Common;
 using System.Linq;
 
 using SBase;
-using Base;
 using Newtonsoft.Json;
-using BaseClasses;
 using DatabaseHandlers;
 using DatabaseHandlers.DatabaseInterface;
-using CurrencyCodes;
-using NightsbridgePosApi;
-using Zapper;
-using OpenHtmlToPdf;
 
 
 namespace BelraBex {

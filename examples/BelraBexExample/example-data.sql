@@ -1,0 +1,23 @@
+-- The example's own venue, guest, products and payment type (ids 900 and up), made afresh on each run.
+DELETE FROM SdTransactions WHERE VenueID=900;
+DELETE FROM SdReceipts WHERE Comments='Payment Receipt on Folio 900';
+DELETE FROM SdVenues WHERE VenueID=900;
+DELETE FROM SdAccounts WHERE AccountID=900;
+DELETE FROM SdContacts WHERE ContactID=900;
+DELETE FROM SdReservations WHERE ReservationID=900;
+DELETE FROM SdProductTypes WHERE ProductTypeID=900;
+DELETE FROM SdProducts WHERE ProductID IN (900,901);
+DELETE FROM SdLevies WHERE LevyID=900;
+DELETE FROM SdProductLevies WHERE ProductID=900;
+DELETE FROM SdTaxes WHERE TaxID=900;
+DELETE FROM SdPaymentTypes WHERE PaymentTypeID=900;
+INSERT INTO SdVenues (VenueID, AccountID, Name, EmailManager, TimeArrive, TimeDepart) VALUES (900, 900, 'Example Lodge', 'manager@lodge.example', '14:00', '10:00');
+INSERT INTO SdAccounts (AccountID, Name) VALUES (900, 'Example Lodge');
+INSERT INTO SdContacts (ContactID, VenueID, Firstname, Lastname, EmailAddress, TelNumberCell) VALUES (900, 900, 'Ann', 'Guest', 'ann@guest.example', '+27 82 000 0900');
+INSERT INTO SdReservations (ReservationID, VenueID, ContactID, DateArrival, DateDepart) VALUES (900, 900, 900, CURDATE(), CURDATE() + INTERVAL 2 DAY);
+INSERT INTO SdTaxes (TaxID, Name, Percentage) VALUES (900, 'VAT', 15);
+INSERT INTO SdProductTypes (ProductTypeID, Name, IsAccommodation) VALUES (900, 'Rooms', 1);
+INSERT INTO SdProducts (ProductID, ProductTypeID, Name, Description, Tax1_TaxID) VALUES (900, 900, 'Room 1', 'Double room with a view', 900);
+INSERT INTO SdLevies (LevyID, Name, Percentage) VALUES (900, 'Tourism levy', 1);
+INSERT INTO SdProductLevies (ProductID, LevyID) VALUES (900, 900);
+INSERT INTO SdPaymentTypes (PaymentTypeID, Name, Description) VALUES (900, 'Cash', 'Cash payment');

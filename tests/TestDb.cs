@@ -1,0 +1,41 @@
+using System;
+using System.IO;
+using BelraBex;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>The tests' database: data.sql loaded once, and helpers to add and read rows.</summary>
+    public static class TestDb
+    {
+        private static bool mLoaded;
+
+        public static void Init()
+        {
+            if (mLoaded) return;
+            SdlDB.Execute(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.sql")));
+            mLoaded = true;
+        }
+
+        /// <summary>Runs the statements with {0} replaced by a fresh id (above any the tests' data uses) and returns that id.</summary>
+        public static int Add(string pSql)
+        {
+            Init();
+            int id = SdlSequence.GetNextValue("TestIDs") + 100000;
+            SdlDB.Execute(string.Format(pSql, id));
+            return id;
+        }
+
+        public static object Value(string pSql, params object[] pArgs)
+        {
+            return SdlDB.Scalar(string.Format(pSql, pArgs));
+        }
+
+        public static int Count(string pSql, params object[] pArgs)
+        {
+            return Convert.ToInt32(Value(pSql, pArgs));
+        }
+    }
+}
