@@ -28,6 +28,14 @@ namespace Tests
             return id;
         }
 
+        /// <summary>Makes a fresh empty folder for a test's output and returns it.</summary>
+        public static string Folder(string pPath)
+        {
+            if (Directory.Exists(pPath)) Directory.Delete(pPath, true);
+            Directory.CreateDirectory(pPath);
+            return pPath;
+        }
+
         public static object Value(string pSql, params object[] pArgs)
         {
             return SdlDB.Scalar(string.Format(pSql, pArgs));

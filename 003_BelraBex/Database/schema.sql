@@ -440,7 +440,10 @@ CREATE TABLE SdConfInvoiceSetup (VenueID INT NOT NULL PRIMARY KEY);
 
 CREATE TABLE SdInterfaces (
   VenueID INT NOT NULL PRIMARY KEY,
-  ESDDeviceID INT
+  ESDDeviceID INT,
+  CRSAddress TEXT,
+  GuestRevuActive BOOLEAN NOT NULL DEFAULT 0,
+  MajesticActive BOOLEAN NOT NULL DEFAULT 0
 );
 
 CREATE TABLE SdSequences (Name VARCHAR(64) NOT NULL PRIMARY KEY, Value INT NOT NULL);
@@ -472,12 +475,18 @@ CREATE TABLE SdReservations (
   AgentID INT,
   GroupReservationFolio INT,
   RateNameID INT,
+  CRSFolio INT,
+  CancelByUserID INT,
+  CancelDate DATETIME,
   DateArrival DATETIME,
   DateDepart DATETIME,
   DateCreated DATETIME,
   IsActive BOOLEAN NOT NULL DEFAULT 1,
   IsConfirmed BOOLEAN NOT NULL DEFAULT 0,
   IsCancelled BOOLEAN NOT NULL DEFAULT 0,
+  IsConference BOOLEAN NOT NULL DEFAULT 0,
+  IsConfRoom BOOLEAN NOT NULL DEFAULT 0,
+  NoShow BOOLEAN NOT NULL DEFAULT 0,
   Balance DECIMAL(18,4) NOT NULL DEFAULT 0
 );
 
@@ -782,4 +791,24 @@ CREATE TABLE SdUsers (
   Username TEXT,
   Firstname TEXT,
   Lastname TEXT
+);
+
+CREATE TABLE SdAutomateCorrespondence (
+  RuleNo INT NOT NULL PRIMARY KEY,
+  Active BOOLEAN NOT NULL DEFAULT 0,
+  RuleValue INT NOT NULL DEFAULT 0,
+  SendSMS BOOLEAN NOT NULL DEFAULT 0,
+  SMSText TEXT,
+  SendDOC BOOLEAN NOT NULL DEFAULT 0,
+  DOCID INT
+);
+
+CREATE TABLE SdGuestReviews (
+  ReviewID INT NOT NULL PRIMARY KEY,
+  VenueID INT,
+  ReservationID INT,
+  ContactID INT,
+  ReviewDate DATETIME,
+  Score DECIMAL(18,4),
+  Comments TEXT
 );

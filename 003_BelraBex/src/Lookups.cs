@@ -45,12 +45,15 @@ namespace BelraBex
     public class SdlInterfaces
     {
         public int ESDDeviceID;
+        public string CRSAddress = "";
+        public bool GuestRevuActive;
+        public bool MajesticActive;
 
         public static SdlInterfaces Load(int pVenueID)
         {
-            List<SdlInterfaces> rows = SdlDB.Query("SELECT * FROM SdInterfaces WHERE VenueID=" + pVenueID.ToString(),
-                r => new SdlInterfaces { ESDDeviceID = SdlDB.GetInt(r, "ESDDeviceID") });
-            return rows.Count > 0 ? rows[0] : new SdlInterfaces();
+            SdlInterfaces interfaces = new SdlInterfaces();
+            SdlDB.LoadRow(interfaces, "SdInterfaces", "VenueID=" + pVenueID.ToString());
+            return interfaces;
         }
     }
 
@@ -64,7 +67,7 @@ namespace BelraBex
         }
     }
 
-    /// <summary>A receipt for a payment, a row of SdhReceipts.</summary>
+    /// <summary>A receipt for a payment, a row of SdReceipts.</summary>
     public class SdhReceipts
     {
         public int ReceiptID = -1;

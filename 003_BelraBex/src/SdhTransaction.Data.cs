@@ -242,6 +242,22 @@ namespace BelraBex {
 			}
 		}
 
+		/// <summary>
+		/// Cancels each transaction of the reservation that is not cancelled: a reversing row of the opposite amount
+		/// is added, and each of the two names the other in Cancel_TransactionID.
+		/// </summary>
+		public static void CancelAllTransactions(int pReservationID, int pUserID) {
+			foreach (int id in SdlDB.Query("SELECT TransactionID FROM SdTransactions WHERE Cancel_TransactionID IS NULL AND ReservationID=" + pReservationID.ToString(), r => r.GetInt32(0))) {
+				string reversal = SdlSequence.GetNextValue("SdTransactions").ToString();
+				SdlDB.Execute("CREATE TEMPORARY TABLE CancelTran AS SELECT * FROM SdTransactions WHERE TransactionID=" + id + ";" +
+				              "UPDATE CancelTran SET TransactionID=" + reversal + ", Amount=-Amount, Tax1=-Tax1, ReceiptID=NULL, Cancel_TransactionID=" + id +
+				              ", DateCreated=NOW(), DateChanged=NOW(), Change_UserID=" + Utils.SQLSetIdStr(pUserID) + ";" +
+				              "INSERT INTO SdTransactions SELECT * FROM CancelTran; DROP TEMPORARY TABLE CancelTran;" +
+				              "UPDATE SdTransactions SET Cancel_TransactionID=" + reversal + " WHERE TransactionID=" + id);
+			}
+			UpdateBalances(pReservationID);
+		}
+
 		/// <summary>The reservation's balance: the sum of its transactions that are not cancelled.</summary>
 		public static void UpdateBalances(int pReservationID) {
 			if (pReservationID <= 0) return;

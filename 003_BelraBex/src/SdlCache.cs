@@ -99,6 +99,13 @@ namespace BelraBex
             }
         }
 
+        /// <summary>Forgets everything cached, so that each item is loaded afresh when next asked for.</summary>
+        public static void ResetAll()
+        {
+            foreach (System.Reflection.FieldInfo field in typeof(SdlCache).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static))
+                if (!field.IsInitOnly) field.SetValue(null, null);
+        }
+
         public static Structs.TaxInfo GetTaxInfo(int pTaxID)
         {
             return Taxes.FirstOrDefault(t => t.mTaxID == pTaxID);

@@ -19,6 +19,34 @@ namespace BelraBex
         {
             SdlDB.LoadRow(this, "SdContacts", "ContactID=" + pContactID.ToString());
         }
+
+        /// <summary>
+        /// Fetches the Booking.com reviews that the CRS holds for the venue and stores those not yet stored
+        /// in SdGuestReviews, with the reservation and guest of their CRS folio.
+        /// </summary>
+        public static bool RetrieveBDCGuestReviews(out string errorMsg)
+        {
+            errorMsg = "";
+            try
+            {
+                foreach (SPMS2CRS.BDCGuestReview review in SdlDB.PMS2WEB.GetBDCGuestReviews(SdlCache.ActiveVenueID))
+                {
+                    if (SBase.Utils.CountRows("SdGuestReviews", "WHERE ReviewID=" + review.ReviewID) > 0) continue;
+                    SdhReservation reservation = new SdhReservation();
+                    reservation.LoadByCRSFolio(review.CRSFolio, review.VenueID);
+                    SdlDB.Execute("INSERT INTO SdGuestReviews (ReviewID, VenueID, ReservationID, ContactID, ReviewDate, Score, Comments) VALUES (" +
+                                  review.ReviewID + "," + review.VenueID + "," + SdlDB.SQLSetIdStr(reservation.ReservationID) + "," + SdlDB.SQLSetIdStr(reservation.ContactID) + ",'" +
+                                  review.ReviewDate.ToString("yyyy-MM-dd HH:mm:ss") + "'," + review.Score.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," +
+                                  SBase.Utils.SQLString(review.Comments, true) + ")");
+                }
+                return true;
+            }
+            catch (System.Exception ex)
+            {
+                errorMsg = ex.Message;
+                return false;
+            }
+        }
     }
 
     /// <summary>A company, agent or other account, one row of SdAccounts.</summary>

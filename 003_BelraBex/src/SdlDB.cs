@@ -23,6 +23,16 @@ namespace BelraBex
             WriteLog("Venue " + pVenueID.ToString() + ": " + pE, pType);
         }
 
+        /// <summary>The CRS web service's client, when the venue's interfaces name a CRS address.</summary>
+        public static SPMS2CRS.PMS2WEB PMS2WEB
+        {
+            get
+            {
+                string address = SdlCache.Interfaces.CRSAddress;
+                return string.IsNullOrEmpty(address) ? null : new SPMS2CRS.PMS2WEB(address);
+            }
+        }
+
         public static string SQLSetIdStr(int pID)
         {
             return SBase.Utils.SQLSetIdStr(pID);

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Configuration;
+using System.Net.Configuration;
 using System.IO;
 using System.Net.Mail;
 using System.Text;
@@ -32,7 +34,16 @@ namespace BelraBex
                 foreach (SdhHTMLDoc doc in pEmail.AttachHTML ?? new List<SdhHTMLDoc>())
                     message.Attachments.Add(new Attachment(new MemoryStream(Encoding.UTF8.GetBytes(doc.HTMLBody)), doc.Name + ".html", "text/html"));
                 using (SmtpClient client = new SmtpClient())
+                {
+                    // Mono's SmtpClient reads the host from App.config but not the delivery method and pickup folder.
+                    SmtpSection settings = (SmtpSection)ConfigurationManager.GetSection("system.net/mailSettings/smtp");
+                    if (settings != null && settings.DeliveryMethod == SmtpDeliveryMethod.SpecifiedPickupDirectory)
+                    {
+                        client.DeliveryMethod = settings.DeliveryMethod;
+                        client.PickupDirectoryLocation = settings.SpecifiedPickupDirectory.PickupDirectoryLocation;
+                    }
                     client.Send(message);
+                }
                 return true;
             }
         }

@@ -2,16 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
-using Base.Aurora.bin;
 using DatabaseHandlers;
 using DatabaseHandlers.DatabaseInterface;
 using SPMS2CRS;
 using Structs;
 using System.Windows.Forms;
 using BelraBex;
-using SHDClasses;
-using Structs.Globals;
 using System.Data;
+using SBase;
 
 namespace BelraBex
 {
