@@ -4,8 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
-using SdlBase;
-using SdlBase.SemperWCF;
+using BelraBex;
+using SBase;
 using SPMS2CRS;
 
 namespace DallaRio
@@ -503,7 +503,7 @@ namespace DallaRio
                             newTran.BankDate = T.BankDate;
 
                         //Workaround for CRS taxes not being correct!
-                        SdlBase.SemperWCF.Structs.TaxInfo taxInfo = new SdlBase.SemperWCF.Structs.TaxInfo();
+                        Structs.TaxInfo taxInfo = new Structs.TaxInfo();
                         if (pCRSRes.FromOwnWebsite)
                         {
                             if (newTran.ProductID > 0)
@@ -781,7 +781,7 @@ namespace DallaRio
             if (pForeignCurrency == null || pForeignCurrency.ExchangeRate <= 0 || pForeignCurrency.ExchangeRateDate.Date < SdlCache.GetForexDate().Date || pForeignCurrency.ExchangeRateDate.Date < DateTime.Today.Date)
             {
                 //Foreign Payments but no valid currency rate setup!
-                SdlBase.SemperWCF.CurrencyCode vCurrencyCode = SdlCache.GetCurrencyCode((int)pRes.CurrencyNumber);
+                BelraBex.CurrencyCode vCurrencyCode = SdlCache.GetCurrencyCode((int)pRes.CurrencyNumber);
 
                 string vWarnMess = "Exchange rate \"" + vCurrencyCode.Code + "\" (" + vCurrencyCode.Symbol + ") is not setup or missing for this reservation." +
                                   "\nPlease setup the exchange rate and then update the transactions.";
@@ -899,7 +899,7 @@ namespace DallaRio
         {
             if (SdlCache.Taxes != null)
             {
-                foreach (SdlBase.SemperWCF.Structs.TaxInfo T in SdlCache.Taxes)
+                foreach (Structs.TaxInfo T in SdlCache.Taxes)
                 {
                     if (T.mIsActive && T.mName != null)
                     {
@@ -1547,7 +1547,7 @@ namespace DallaRio
                     string vIntGroundHandler = CRSRes.InternationalGroundHandler;
                     if (!string.IsNullOrEmpty(vIntGroundHandler))
                     {
-                        foreach (SdlBase.SemperWCF.Structs.AccountsStruct S in SdlCache.Accounts)
+                        foreach (Structs.AccountsStruct S in SdlCache.Accounts)
                         {
                             if (S.mIsActive && S.mAccountTypeID == (int)Enums.AccountTypes.IntGroundHandler)
                             {
@@ -1560,7 +1560,7 @@ namespace DallaRio
                         }
                         if (zintGroundHandler <= 0)
                         {
-                            SdlBase.SemperWCF.SdlAccount newG = new SdlBase.SemperWCF.SdlAccount();
+                            BelraBex.SdlAccount newG = new BelraBex.SdlAccount();
                             newG = SdlDB.DBServer.LoadAccount(-1);
                             newG.name = vIntGroundHandler.Trim();
                             newG.CompanyName = vIntGroundHandler.Trim();
@@ -1623,7 +1623,7 @@ namespace DallaRio
                     string vOtherAccountName = CRSRes.BookedByName.Trim();
                     if (vOtherAccountName.ToUpper().Trim() != "" && vOtherAccountName.ToUpper().Trim() != "<GUEST>")
                     {
-                        foreach (SdlBase.SemperWCF.Structs.AccountsStruct S in SdlCache.Accounts)
+                        foreach (Structs.AccountsStruct S in SdlCache.Accounts)
                         {
                             if (S.mIsActive)
                             {
@@ -1637,7 +1637,7 @@ namespace DallaRio
                                             #region Account Info
                                             if (AI.CompanyName.ToUpper().Trim() == vOtherAccountName.ToUpper().Trim())
                                             {
-                                                SdlBase.SemperWCF.SdlAccount newA = SdlDB.DBServer.LoadAccount(S.mAccountID);
+                                                BelraBex.SdlAccount newA = SdlDB.DBServer.LoadAccount(S.mAccountID);
                                                 if (!string.IsNullOrEmpty(AI.CompanyName))
                                                 {
                                                     newA.name = AI.CompanyName;
@@ -1684,7 +1684,7 @@ namespace DallaRio
                         //Account is not in table, create it!
                         if (zinOtherAccountID <= 0)
                         {
-                            SdlBase.SemperWCF.SdlAccount newA = SdlDB.DBServer.LoadAccount(-1);
+                            BelraBex.SdlAccount newA = SdlDB.DBServer.LoadAccount(-1);
                             if (CRSRes.AccountInfos != null && CRSRes.AccountInfos.Count > 0)
                             {
                                 foreach (SPMS2CRS.SdlAccount.AccountInfo AI in CRSRes.AccountInfos)
@@ -1856,7 +1856,7 @@ namespace DallaRio
                 #region Booked By Contact
                 if (pIsUpload)
                 {
-                    SdlBase.SemperWCF.SdlContact bookedByContact = SdlDB.DBServer.LoadContact(PMSRes.BookedByContactID);
+                    BelraBex.SdlContact bookedByContact = SdlDB.DBServer.LoadContact(PMSRes.BookedByContactID);
                     CRSRes.BookedByContactPerson = SdlCache.DisplayName(bookedByContact);
                     CRSRes.BookedByTell = bookedByContact.TelNumberWork;
                     CRSRes.BookedByEmail = bookedByContact.EmailAddress;
@@ -1866,7 +1866,7 @@ namespace DallaRio
                     if (PMSRes.OtherAccID > 0 && CRSRes.BookedByContactPerson.Trim() != "")
                     {
                         bool bookedByExistent = false;
-                        SdlBase.SemperWCF.SdlContact bookedBy = SdlDB.DBServer.GetAccountContact(PMSRes.OtherAccID, CRSRes.BookedByContactPerson.Trim());
+                        BelraBex.SdlContact bookedBy = SdlDB.DBServer.GetAccountContact(PMSRes.OtherAccID, CRSRes.BookedByContactPerson.Trim());
                         if (SdlCache.DisplayName(bookedBy) == CRSRes.BookedByContactPerson)
                         {
                             bookedByExistent = true;
@@ -1929,7 +1929,7 @@ namespace DallaRio
                     string vAccName = CRSRes.PayByName.Trim();
                     if (vAccName.ToUpper().Trim() != "" && vAccName.ToUpper().Trim() != "<GUEST>")
                     {
-                        foreach (SdlBase.SemperWCF.Structs.AccountsStruct S in SdlCache.Accounts)
+                        foreach (Structs.AccountsStruct S in SdlCache.Accounts)
                         {
                             if (S.mIsActive)
                             {
@@ -1945,7 +1945,7 @@ namespace DallaRio
                                                 #region Account Info
                                                 if (AI.CompanyName.ToUpper().Trim() == vAccName.ToUpper().Trim())
                                                 {
-                                                    SdlBase.SemperWCF.SdlAccount newA = SdlDB.DBServer.LoadAccount(S.mAccountID);
+                                                    BelraBex.SdlAccount newA = SdlDB.DBServer.LoadAccount(S.mAccountID);
                                                     if (!string.IsNullOrEmpty(AI.CompanyName))
                                                     {
                                                         newA.name = AI.CompanyName;
@@ -1989,7 +1989,7 @@ namespace DallaRio
                         //Account is not in table, create it!
                         if (zAgentID <= 0)
                         {
-                            SdlBase.SemperWCF.SdlAccount newA = SdlDB.DBServer.LoadAccount(-1);
+                            BelraBex.SdlAccount newA = SdlDB.DBServer.LoadAccount(-1);
                             if (CRSRes.AccountInfos != null && CRSRes.AccountInfos.Count > 0)
                             {
                                 foreach (SPMS2CRS.SdlAccount.AccountInfo AI in CRSRes.AccountInfos)
@@ -2149,7 +2149,7 @@ namespace DallaRio
 
                 DownloadInfo info=new DownloadInfo();
 
-                SdlBase.SemperWCF.SdlContact contact = SdlDB.DBServer.LoadContact(-1);
+                BelraBex.SdlContact contact = SdlDB.DBServer.LoadContact(-1);
                 SdhReservation pmsRes = SdlDB.DBServer.LoadReservation();
                 SdhReservation unChanged;
 

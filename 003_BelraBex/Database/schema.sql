@@ -443,52 +443,11 @@ CREATE TABLE SdInterfaces (
   ESDDeviceID INT,
   CRSAddress TEXT,
   GuestRevuActive BOOLEAN NOT NULL DEFAULT 0,
-  MajesticActive BOOLEAN NOT NULL DEFAULT 0
+  MajesticActive BOOLEAN NOT NULL DEFAULT 0,
+  AutoMoveTempBookings BOOLEAN NOT NULL DEFAULT 0
 );
 
 CREATE TABLE SdSequences (Name VARCHAR(64) NOT NULL PRIMARY KEY, Value INT NOT NULL);
-
-CREATE TABLE SdAccounts (
-  AccountID INT NOT NULL PRIMARY KEY,
-  Name TEXT,
-  AccountNumber TEXT,
-  EmailAddress TEXT,
-  BuyerLPONumber TEXT
-);
-
-CREATE TABLE SdContacts (
-  ContactID INT NOT NULL PRIMARY KEY,
-  VenueID INT,
-  AccountID INT,
-  Firstname TEXT,
-  Lastname TEXT,
-  EmailAddress TEXT,
-  TelNumberCell TEXT,
-  BuyerLPONumber TEXT
-);
-
-CREATE TABLE SdReservations (
-  ReservationID INT NOT NULL PRIMARY KEY,
-  VenueID INT,
-  ContactID INT,
-  OtherAccID INT,
-  AgentID INT,
-  GroupReservationFolio INT,
-  RateNameID INT,
-  CRSFolio INT,
-  CancelByUserID INT,
-  CancelDate DATETIME,
-  DateArrival DATETIME,
-  DateDepart DATETIME,
-  DateCreated DATETIME,
-  IsActive BOOLEAN NOT NULL DEFAULT 1,
-  IsConfirmed BOOLEAN NOT NULL DEFAULT 0,
-  IsCancelled BOOLEAN NOT NULL DEFAULT 0,
-  IsConference BOOLEAN NOT NULL DEFAULT 0,
-  IsConfRoom BOOLEAN NOT NULL DEFAULT 0,
-  NoShow BOOLEAN NOT NULL DEFAULT 0,
-  Balance DECIMAL(18,4) NOT NULL DEFAULT 0
-);
 
 CREATE TABLE SdTransactions (
   TransactionID INT NOT NULL PRIMARY KEY,
@@ -754,18 +713,13 @@ CREATE TABLE SdTaxes (
   IsActive BOOLEAN NOT NULL DEFAULT 1
 );
 
-CREATE TABLE SdExpenseTypes (
-  ExpenseTypeID INT NOT NULL PRIMARY KEY,
-  Name TEXT,
-  Description TEXT
-);
-
 CREATE TABLE SdMonthRates (
   RateNameID INT NOT NULL,
   ProductTypeID INT NOT NULL,
   RateYear INT NOT NULL,
   RateMonth INT NOT NULL,
   RateType INT,
+  Amount DECIMAL(18,4),
   PRIMARY KEY (RateNameID, ProductTypeID, RateYear, RateMonth)
 );
 
@@ -786,13 +740,6 @@ CREATE TABLE SdHTMLDocs (
   HTMLBody TEXT
 );
 
-CREATE TABLE SdUsers (
-  UserID INT NOT NULL PRIMARY KEY,
-  Username TEXT,
-  Firstname TEXT,
-  Lastname TEXT
-);
-
 CREATE TABLE SdAutomateCorrespondence (
   RuleNo INT NOT NULL PRIMARY KEY,
   Active BOOLEAN NOT NULL DEFAULT 0,
@@ -811,4 +758,282 @@ CREATE TABLE SdGuestReviews (
   ReviewDate DATETIME,
   Score DECIMAL(18,4),
   Comments TEXT
+);
+
+CREATE TABLE SdReservations (
+  ReservationID INT NOT NULL PRIMARY KEY,
+  VenueID INT,
+  FromVenueID INT,
+  ContactID INT,
+  OtherAccID INT,
+  AgentID INT,
+  IntTourOperatorID INT,
+  BookedByContactID INT,
+  PaymentContactID INT,
+  GroupReservationFolio INT,
+  ProductID INT,
+  RateNameID INT,
+  CustomRateID INT,
+  CRSFolio INT,
+  CRS_GroupID INT,
+  ChannelID INT,
+  UserID INT,
+  CancelByUserID INT,
+  ReferalID INT,
+  MarketCatID INT,
+  ReservationText3ID INT,
+  ResReasonID INT,
+  ReservationStatusID INT,
+  CurrencyNumber INT,
+  Adults INT,
+  Child1 INT,
+  Child2 INT,
+  Child3 INT,
+  DateArrival DATETIME,
+  DateCreated DATETIME,
+  CancelDate DATETIME,
+  CurrencyDateTime DATETIME,
+  VCCChargeStartDate DATETIME,
+  VCCChargeEndDate DATETIME,
+  VCCExpireDate DATETIME,
+  ETA TEXT,
+  ETD TEXT,
+  Voucher TEXT,
+  Remarks TEXT,
+  GroupName TEXT,
+  CreatedBy TEXT,
+  CancelReason TEXT,
+  UserText1 TEXT,
+  UserText3 TEXT,
+  WebResNumber TEXT,
+  VCCCardNumber TEXT,
+  VCCSeriesCode TEXT,
+  IsActive BOOLEAN NOT NULL DEFAULT 1,
+  IsConfirmed BOOLEAN NOT NULL DEFAULT 0,
+  IsCancelled BOOLEAN NOT NULL DEFAULT 0,
+  IsConference BOOLEAN NOT NULL DEFAULT 0,
+  IsConfRoom BOOLEAN NOT NULL DEFAULT 0,
+  IsTempStorage BOOLEAN NOT NULL DEFAULT 0,
+  NoShow BOOLEAN NOT NULL DEFAULT 0,
+  NoMove BOOLEAN NOT NULL DEFAULT 0,
+  ChargeMaster BOOLEAN NOT NULL DEFAULT 0,
+  AgentAsked BOOLEAN NOT NULL DEFAULT 0,
+  CommissionRecalc BOOLEAN NOT NULL DEFAULT 0,
+  CRS_MustCancelBooking BOOLEAN NOT NULL DEFAULT 0,
+  FromOwnWebsite BOOLEAN NOT NULL DEFAULT 0,
+  VirtualCC BOOLEAN NOT NULL DEFAULT 0,
+  HasVirtualCardPayment BOOLEAN NOT NULL DEFAULT 0,
+  OnlineCommissionDeducted BOOLEAN NOT NULL DEFAULT 0,
+  NoChargeUnitPrice BOOLEAN NOT NULL DEFAULT 0,
+  NoChargeSingleAdult BOOLEAN NOT NULL DEFAULT 0,
+  NoChargeSharingAdult BOOLEAN NOT NULL DEFAULT 0,
+  NoChargeExtraAdult BOOLEAN NOT NULL DEFAULT 0,
+  NoChargeChild1 BOOLEAN NOT NULL DEFAULT 0,
+  NoChargeChild2 BOOLEAN NOT NULL DEFAULT 0,
+  NoChargeChild3 BOOLEAN NOT NULL DEFAULT 0,
+  Balance DECIMAL(18,4),
+  AccommodationTotal DECIMAL(18,4),
+  RateTotal DECIMAL(18,4),
+  DepositAmount DECIMAL(18,4),
+  CurrencyRate DECIMAL(18,4),
+  OnlineCommissionAmount DECIMAL(18,4),
+  OnlineCommissionPerc DOUBLE,
+  OnlineDepositTotal DOUBLE,
+  VCCMaxAmount DECIMAL(18,4),
+  VCCChargedAmount DECIMAL(18,4),
+  PricePerDayUnit DECIMAL(18,4),
+  PricePerDaySingle DECIMAL(18,4),
+  PricePerDaySharing DECIMAL(18,4),
+  PricePerDayExtraAdult DECIMAL(18,4),
+  PricePerDayChild1 DECIMAL(18,4),
+  PricePerDayChild2 DECIMAL(18,4),
+  PricePerDayChild3 DECIMAL(18,4),
+  DateDepart DATETIME
+);
+
+CREATE TABLE SdContacts (
+  ContactID INT NOT NULL PRIMARY KEY,
+  VenueID INT,
+  accountID INT,
+  ContactTypeID INT,
+  TitleID INT,
+  relationshipTypeID INT,
+  CountryID INT,
+  AddressPostalCntryID INT,
+  ContactText1ID INT,
+  ContactText2ID INT,
+  CCardTypeID INT,
+  CCardExpMonth INT,
+  CCardExpYear INT,
+  Firstname TEXT,
+  Lastname TEXT,
+  EmailAddress TEXT,
+  TelNumberCell TEXT,
+  TelNumberHome TEXT,
+  TelNumberWork TEXT,
+  FaxNumberHome TEXT,
+  CarRegistration1 TEXT,
+  Comment TEXT,
+  IDNo TEXT,
+  PassportNo TEXT,
+  AddressPostalAddress TEXT,
+  AddressPostalCity TEXT,
+  AddressPostalProv TEXT,
+  AddressPostalCode TEXT,
+  CCardNumber TEXT,
+  CCardHolderName TEXT,
+  CCardCVVCode TEXT,
+  Birthdate DATETIME,
+  anniversary DATETIME,
+  birthDateKnown BOOLEAN NOT NULL DEFAULT 0,
+  anniversaryKnown BOOLEAN NOT NULL DEFAULT 0,
+  RedFlag BOOLEAN NOT NULL DEFAULT 0,
+  IsCRSContact BOOLEAN NOT NULL DEFAULT 0,
+  BuyerLPONumber TEXT
+);
+
+CREATE TABLE SdAccounts (
+  accountID INT NOT NULL PRIMARY KEY,
+  accountTypeID INT,
+  AddressPostalCntryID INT,
+  name TEXT,
+  CompanyName TEXT,
+  AccountNumber TEXT,
+  VATRegNumber TEXT,
+  companyRegNumber TEXT,
+  emailAddress TEXT,
+  cellNo TEXT,
+  telNo TEXT,
+  faxNo TEXT,
+  AddressPostalAddress TEXT,
+  AddressPostalCity TEXT,
+  AddressPostalProv TEXT,
+  AddressPostalCode TEXT,
+  DepositPercentage DECIMAL(18,4),
+  IsActive BOOLEAN NOT NULL DEFAULT 1,
+  BuyerLPONumber TEXT
+);
+
+CREATE TABLE SdUsers (
+  UserID INT NOT NULL PRIMARY KEY,
+  Firstname TEXT,
+  Lastname TEXT,
+  LoginName TEXT,
+  LoginPassword TEXT,
+  IsActive BOOLEAN NOT NULL DEFAULT 1
+);
+
+CREATE TABLE SdNotes (
+  NoteID INT NOT NULL PRIMARY KEY,
+  ReservationID INT,
+  UserID INT,
+  Description TEXT,
+  DueDate DATETIME,
+  IsReminded BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE SdExpenseTypes (
+  ExpenseTypeID INT NOT NULL PRIMARY KEY,
+  TaxID INT,
+  Name TEXT,
+  Description TEXT,
+  IsActive BOOLEAN NOT NULL DEFAULT 1,
+  IsTaxable BOOLEAN NOT NULL DEFAULT 0,
+  IsCredit BOOLEAN NOT NULL DEFAULT 0,
+  ShowAsRefund BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE SdContactText1s (
+  ContactText1ID INT NOT NULL PRIMARY KEY,
+  Name TEXT,
+  IsActive BOOLEAN NOT NULL DEFAULT 1
+);
+
+CREATE TABLE SdContactText2s (
+  ContactText2ID INT NOT NULL PRIMARY KEY,
+  Name TEXT,
+  IsActive BOOLEAN NOT NULL DEFAULT 1
+);
+
+CREATE TABLE SdReservationText3s (
+  ReservationText3ID INT NOT NULL PRIMARY KEY,
+  Name TEXT,
+  IsActive BOOLEAN NOT NULL DEFAULT 1
+);
+
+CREATE TABLE SdMarketCategories (
+  MarketCategoryID INT NOT NULL PRIMARY KEY,
+  Name TEXT,
+  IsActive BOOLEAN NOT NULL DEFAULT 1
+);
+
+CREATE TABLE SdReferals (
+  ReferalID INT NOT NULL PRIMARY KEY,
+  Name TEXT,
+  IsActive BOOLEAN NOT NULL DEFAULT 1
+);
+
+CREATE TABLE SdCountries (
+  ID INT NOT NULL PRIMARY KEY,
+  Name TEXT
+);
+
+CREATE TABLE SdRateNames (
+  RateNameID INT NOT NULL PRIMARY KEY,
+  Name TEXT,
+  IsPackage BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE SdCustomRates (
+  CustomRateID INT NOT NULL PRIMARY KEY,
+  RateType SMALLINT,
+  Unit DECIMAL(18,4),
+  Adultpp DECIMAL(18,4),
+  Child1pp DECIMAL(18,4),
+  IsPackage BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE SdCurrencies (
+  CurrencyID INT NOT NULL PRIMARY KEY,
+  CurrencyNumber INT,
+  Name TEXT,
+  ExchangeRate DOUBLE,
+  ExchangeRateDate DATETIME
+);
+
+CREATE TABLE SdReservationContacts (ReservationID INT NOT NULL, ContactID INT NOT NULL, SortOrder INT, PRIMARY KEY (ReservationID, ContactID));
+
+CREATE TABLE SdOpenReservations (ReservationID INT NOT NULL, UserID INT, SessionID INT, DateOpened DATETIME);
+
+CREATE TABLE SdSRSAvailability (ReservationID INT NOT NULL PRIMARY KEY);
+
+CREATE TABLE SdLookups (LookupType VARCHAR(32) NOT NULL, ID INT NOT NULL, Name TEXT, PRIMARY KEY (LookupType, ID));
+
+CREATE TABLE SdResReasons (ResReasonID INT NOT NULL PRIMARY KEY, Description TEXT, BookingComMarketCode VARCHAR(64));
+
+CREATE TABLE SdAccountRates (
+  AgentRateID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  AccountID INT,
+  RateNameID INT,
+  Commission DECIMAL(18,4),
+  CommDeducted BOOLEAN NOT NULL DEFAULT 0,
+  IsDefaultRate BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE SdChannels (
+  ChannelID INT NOT NULL,
+  VenueID INT NOT NULL,
+  Name TEXT,
+  IsOnline BOOLEAN NOT NULL DEFAULT 0,
+  CurrencyNumber INT,
+  PRIMARY KEY (ChannelID, VenueID)
+);
+
+CREATE TABLE SdActivities (
+  ActivityID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  Description TEXT,
+  Category INT,
+  ReservationID INT,
+  UserID INT,
+  DateCreated DATETIME
 );

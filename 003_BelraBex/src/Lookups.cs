@@ -48,6 +48,7 @@ namespace BelraBex
         public string CRSAddress = "";
         public bool GuestRevuActive;
         public bool MajesticActive;
+        public bool AutoMoveTempBookings;
 
         public static SdlInterfaces Load(int pVenueID)
         {

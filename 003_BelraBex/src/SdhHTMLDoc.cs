@@ -11,7 +11,7 @@ namespace BelraBex
 {
     /// <summary>
     /// An HTML document of the venue (a row of SdHTMLDocs) whose variables, written [Table.Column]
-    /// (e.g. [Reservation.DateArrival], [Contact.Firstname], [Account.Name], [Venue.Name], [User.Username]),
+    /// (e.g. [Reservation.DateArrival], [Contact.Firstname], [Account.Name], [Venue.Name], [User.Lastname]),
     /// are filled from the rows they name.
     /// </summary>
     public class SdhHTMLDoc

@@ -166,6 +166,17 @@ namespace BelraBex {
 		public string Comments { get { return mComments; } set { mComments = value; } }
 		public string TerminalID { get { return mTerminalID; } set { mTerminalID = value; } }
 		public DateTime DateEffective { get { return mDateEffective; } set { mDateEffective = value; } }
+		public DateTime BankDate { get { return mBankDate; } set { mBankDate = value; } }
+		public DateTime CRS_DateCreated { get { return mCRS_DateCreated; } set { mCRS_DateCreated = value; } }
+		public int CRS_TransactionID { get { return mCRS_TransactionID; } set { mCRS_TransactionID = value; } }
+		public string CreditCardReference { get { return mCreditCardReference; } set { mCreditCardReference = value; } }
+		public int VenueID { get { return mVenueID; } set { mVenueID = value; } }
+		public int PackageID { get { return mPackageID; } set { mPackageID = value; } }
+		public int Adults { get { return mAdults; } set { mAdults = value; } }
+		public int Child1 { get { return mChild1; } set { mChild1 = value; } }
+		public int Child2 { get { return mChild2; } set { mChild2 = value; } }
+		public int Child3 { get { return mChild3; } set { mChild3 = value; } }
+		public decimal AmountInclLevies { get { return mAmountInclLevies; } set { mAmountInclLevies = value; } }
 
 		/// <summary>Saves the transaction on its reservation, contact or account.</summary>
 		public bool SaveResTran(int pUserID, bool pExcludeLevies = false) {
@@ -246,12 +257,12 @@ namespace BelraBex {
 		/// Cancels each transaction of the reservation that is not cancelled: a reversing row of the opposite amount
 		/// is added, and each of the two names the other in Cancel_TransactionID.
 		/// </summary>
-		public static void CancelAllTransactions(int pReservationID, int pUserID) {
+		public static void CancelAllTransactions(int pReservationID, int pUserID, string pReason) {
 			foreach (int id in SdlDB.Query("SELECT TransactionID FROM SdTransactions WHERE Cancel_TransactionID IS NULL AND ReservationID=" + pReservationID.ToString(), r => r.GetInt32(0))) {
 				string reversal = SdlSequence.GetNextValue("SdTransactions").ToString();
 				SdlDB.Execute("CREATE TEMPORARY TABLE CancelTran AS SELECT * FROM SdTransactions WHERE TransactionID=" + id + ";" +
 				              "UPDATE CancelTran SET TransactionID=" + reversal + ", Amount=-Amount, Tax1=-Tax1, ReceiptID=NULL, Cancel_TransactionID=" + id +
-				              ", DateCreated=NOW(), DateChanged=NOW(), Change_UserID=" + Utils.SQLSetIdStr(pUserID) + ";" +
+				              ", DateCreated=NOW(), DateChanged=NOW(), ChangeReason=" + Utils.SQLString(pReason, true) + ", Change_UserID=" + Utils.SQLSetIdStr(pUserID) + ";" +
 				              "INSERT INTO SdTransactions SELECT * FROM CancelTran; DROP TEMPORARY TABLE CancelTran;" +
 				              "UPDATE SdTransactions SET Cancel_TransactionID=" + reversal + " WHERE TransactionID=" + id);
 			}

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace BelraBex
@@ -8,10 +9,40 @@ namespace BelraBex
         public int ContactID { get; set; } = -1;
         public int VenueID { get; set; } = -1;
         public int accountID { get; set; } = -1;
+        public int ContactTypeID { get; set; } = -1;
+        public int TitleID { get; set; } = -1;
+        public int relationshipTypeID { get; set; } = -1;
+        public int CountryID { get; set; } = -1;
+        public int AddressPostalCntryID { get; set; } = -1;
+        public int ContactText1ID { get; set; } = -1;
+        public int ContactText2ID { get; set; } = -1;
+        public int CCardTypeID { get; set; } = -1;
+        public int CCardExpMonth { get; set; } = -1;
+        public int CCardExpYear { get; set; } = -1;
         public string Firstname { get; set; } = "";
         public string Lastname { get; set; } = "";
         public string EmailAddress { get; set; } = "";
         public string TelNumberCell { get; set; } = "";
+        public string TelNumberHome { get; set; } = "";
+        public string TelNumberWork { get; set; } = "";
+        public string FaxNumberHome { get; set; } = "";
+        public string CarRegistration1 { get; set; } = "";
+        public string Comment { get; set; } = "";
+        public string IDNo { get; set; } = "";
+        public string PassportNo { get; set; } = "";
+        public string AddressPostalAddress { get; set; } = "";
+        public string AddressPostalCity { get; set; } = "";
+        public string AddressPostalProv { get; set; } = "";
+        public string AddressPostalCode { get; set; } = "";
+        public string CCardNumber { get; set; } = "";
+        public string CCardHolderName { get; set; } = "";
+        public string CCardCVVCode { get; set; } = "";
+        public DateTime Birthdate { get; set; }
+        public DateTime anniversary { get; set; }
+        public bool birthDateKnown { get; set; }
+        public bool anniversaryKnown { get; set; }
+        public bool RedFlag { get; set; }
+        public bool IsCRSContact { get; set; }
 
         public SdlContact() { }
 
@@ -52,10 +83,24 @@ namespace BelraBex
     /// <summary>A company, agent or other account, one row of SdAccounts.</summary>
     public partial class SdlAccount
     {
-        public int AccountID { get; set; } = -1;
-        public string Name { get; set; } = "";
+        public int accountID { get; set; } = -1;
+        public int accountTypeID { get; set; } = -1;
+        public int AddressPostalCntryID { get; set; } = -1;
+        public string name { get; set; } = "";
+        public string CompanyName { get; set; } = "";
         public string AccountNumber { get; set; } = "";
+        public string VATRegNumber { get; set; } = "";
+        public string companyRegNumber { get; set; } = "";
         public string emailAddress { get; set; } = "";
+        public string cellNo { get; set; } = "";
+        public string telNo { get; set; } = "";
+        public string faxNo { get; set; } = "";
+        public string AddressPostalAddress { get; set; } = "";
+        public string AddressPostalCity { get; set; } = "";
+        public string AddressPostalProv { get; set; } = "";
+        public string AddressPostalCode { get; set; } = "";
+        public decimal DepositPercentage { get; set; }
+        public bool IsActive { get; set; } = true;
 
         public SdlAccount() { }
 

@@ -11,7 +11,7 @@ namespace BelraBex
     /// <summary>The program's entry to the database: logging and the plain queries the PMS classes share.</summary>
     public partial class SdlDB
     {
-        public enum LogType { Error, Aurora, DataSync }
+        public enum LogType { Error, Aurora, DataSync, CRS }
 
         public static void WriteLog(string pMessage, LogType pType)
         {
@@ -23,13 +23,22 @@ namespace BelraBex
             WriteLog("Venue " + pVenueID.ToString() + ": " + pE, pType);
         }
 
+        private static SPMS2CRS.PMS2WEB mPMS2WEB;
+        private static string mPMS2WEBAddress;
+
         /// <summary>The CRS web service's client, when the venue's interfaces name a CRS address.</summary>
         public static SPMS2CRS.PMS2WEB PMS2WEB
         {
             get
             {
                 string address = SdlCache.Interfaces.CRSAddress;
-                return string.IsNullOrEmpty(address) ? null : new SPMS2CRS.PMS2WEB(address);
+                if (string.IsNullOrEmpty(address)) return null;
+                if (mPMS2WEB == null || mPMS2WEBAddress != address)
+                {
+                    mPMS2WEB = new SPMS2CRS.PMS2WEB(address);
+                    mPMS2WEBAddress = address;
+                }
+                return mPMS2WEB;
             }
         }
 
@@ -68,33 +77,70 @@ namespace BelraBex
             }
         }
 
+        public static DataTable GetTable(string pSql)
+        {
+            DataTable table = new DataTable();
+            using (IDatabase db = DatabaseHandler.GetDatabaseHandler())
+            {
+                db.CreateCommand(pSql);
+                using (var adapter = db.CreateAdapter()) adapter.Fill(table);
+            }
+            return table;
+        }
+
         /// <summary>
         /// Loads the first row that the condition selects into the object's public properties and fields
         /// of the same names as its columns. A NULL number is -1, a NULL text is empty.
         /// </summary>
         public static bool LoadRow(object pTarget, string pTable, string pWhere, bool pPrivateFields = false)
         {
-            DataTable table = new DataTable();
-            using (IDatabase db = DatabaseHandler.GetDatabaseHandler())
-            {
-                db.CreateCommand("SELECT * FROM " + pTable + " WHERE " + pWhere);
-                using (var adapter = db.CreateAdapter()) adapter.Fill(table);
-            }
+            DataTable table = GetTable("SELECT * FROM " + pTable + " WHERE " + pWhere);
             if (table.Rows.Count == 0) return false;
-            foreach (DataColumn column in table.Columns)
+            fill(pTarget, table.Rows[0], pPrivateFields);
+            return true;
+        }
+
+        /// <summary>Each row that the query returns, as a new object filled as LoadRow fills one.</summary>
+        public static List<T> LoadRows<T>(string pSql) where T : new()
+        {
+            List<T> list = new List<T>();
+            foreach (DataRow row in GetTable(pSql).Rows)
+            {
+                T item = new T();
+                fill(item, row, false);
+                list.Add(item);
+            }
+            return list;
+        }
+
+        private static void fill(object pTarget, DataRow pRow, bool pPrivateFields)
+        {
+            foreach (DataColumn column in pRow.Table.Columns)
             {
                 MemberInfo member = findMember(pTarget.GetType(), column.ColumnName, pPrivateFields);
                 if (member == null) continue;
                 Type type = memberType(member);
                 if (!(type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime) || type == typeof(Guid))) continue;
-                object value = table.Rows[0][column];
+                object value = pRow[column];
                 if (value == DBNull.Value)
-                    value = type == typeof(string) ? "" : type == typeof(int) || type == typeof(long) ? -1 : type.IsValueType ? Activator.CreateInstance(type) : null;
+                    value = type == typeof(string) ? "" : type == typeof(int) || type == typeof(long) || type == typeof(short) ? Convert.ChangeType(-1, type) : type.IsValueType ? Activator.CreateInstance(type) : null;
                 else
                     value = type.IsEnum ? Enum.ToObject(type, Convert.ToInt32(value)) : type == typeof(Guid) ? new Guid(value.ToString()) : Convert.ChangeType(value, type);
                 setMember(pTarget, member, value);
             }
-            return true;
+        }
+
+        /// <summary>
+        /// Saves the object as its table's row of the key its key member holds: a new row (and a new key) when
+        /// the key is 0 or less or has no row yet, else an update.
+        /// </summary>
+        public static bool SaveEntity(object pEntity, string pTable, string pKeyColumn)
+        {
+            MemberInfo key = findMember(pEntity.GetType(), pKeyColumn);
+            int id = Convert.ToInt32(getMember(pEntity, key));
+            bool isNew = id <= 0 || SBase.Utils.CountRows(pTable, "WHERE " + pKeyColumn + "=" + id) == 0;
+            if (id <= 0) setMember(pEntity, key, SdlSequence.GetNextValue(pTable));
+            return SaveRow(pEntity, pTable, pKeyColumn, isNew);
         }
 
         /// <summary>

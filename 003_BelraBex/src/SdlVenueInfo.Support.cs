@@ -5,6 +5,8 @@ namespace BelraBex
   public partial class SdlVenueInfo {
     public string AccountNumber { get { return mAccountNumber; } }
     public int DepositDue { get { return mDepositDue; } }
+    public int CurrencyNumber { get { return mCurrencyNumber; } }
+    public int PrimaryTaxCode { get { return mPrimaryTaxCode; } }
     public decimal DepositPercentage { get { return mDepositPercentage; } }
     public string Version { get { return mVersion; } }
     public int NumberOfRooms { get { return mNumberOfRooms; } }

@@ -8,7 +8,7 @@ namespace SBase
 {
     public static class Utils
     {
-        public enum LogType { Error, Aurora, DataSync }
+        public enum LogType { Error, Aurora, DataSync, CRS }
 
         private static readonly object mLogLock = new object();
 
