@@ -556,7 +556,9 @@ CREATE TABLE SdTransactions (
   RetainedCreditSource_TransactionID INT,
   RateType INT,
   TaxLabel TEXT,
-  ReceiptID INT
+  ReceiptID INT,
+  CashUpNumber INT,
+  Checked BOOLEAN NOT NULL DEFAULT 0
 );
 
 CREATE TABLE SdQuoteTransactions (
@@ -679,6 +681,9 @@ CREATE TABLE SdReceipts (
 CREATE TABLE SdProductTypes (
   ProductTypeID INT NOT NULL PRIMARY KEY,
   Name TEXT,
+  MainCategory TEXT,
+  DepartmentID INT,
+  IsActive BOOLEAN NOT NULL DEFAULT 1,
   IsAccommodation BOOLEAN NOT NULL DEFAULT 0
 );
 
@@ -1037,3 +1042,13 @@ CREATE TABLE SdActivities (
   UserID INT,
   DateCreated DATETIME
 );
+
+CREATE TABLE SdDepartments (DepartmentID INT NOT NULL PRIMARY KEY, Name TEXT);
+
+CREATE TABLE SdDayEndRecons (ReconID INT NOT NULL PRIMARY KEY, ReconDate DATETIME);
+
+CREATE TABLE SdCashups (CashUpID INT NOT NULL PRIMARY KEY, UserID INT, CashupDate DATETIME);
+
+CREATE TABLE SdSecurities (SecurityID INT NOT NULL PRIMARY KEY, Name TEXT);
+
+CREATE TABLE SdUserSecurities (UserID INT NOT NULL, SecurityID INT NOT NULL, PRIMARY KEY (UserID, SecurityID));

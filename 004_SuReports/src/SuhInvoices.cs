@@ -1,8 +1,5 @@
 using System.Windows.Forms;
-using SdlBase;
-using ShMSOffice;
-using SHDClasses;
-using SharedUtils;
+using BelraBex;
 using SPMS2CRS;
 
 
