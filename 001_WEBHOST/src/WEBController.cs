@@ -4,10 +4,10 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Web.Http;
 using BelraBex;
-using GarletorReports.Transactions;
-using GarletorReports.Day_End;
-using GarletorReports.Cashup;
-using GarletorReports.Other;
+using SuReports.Transactions;
+using SuReports.Day_End;
+using SuReports.Cashup;
+using SuReports.Other;
 using WEBHOST.Attributes;
 #endregion
 

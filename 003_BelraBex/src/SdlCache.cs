@@ -57,6 +57,9 @@ namespace BelraBex
         public static int ActiveVenueInterfaceUserID { get { return ActiveVenue.InterfaceUserID; } }
         public static int ActiveVenueCurrencyNumber { get { return ActiveVenue.CurrencyNumber; } }
 
+        /// <summary>Whether this is a developer's machine (appSetting IsLordaliaDevelopmentPC).</summary>
+        public static bool IsLordaliaDevelopmentPC() { return Utils.GetSetting("IsLordaliaDevelopmentPC", "false").ToLower() == "true"; }
+
         /// <summary>Whether this installation is a replication slave (appSetting IsSymDSSlave), which leaves the CRS to its master.</summary>
         public static bool IsSymDSSlave() { return Utils.GetSetting("IsSymDSSlave", "false").ToLower() == "true"; }
 

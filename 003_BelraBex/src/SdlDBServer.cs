@@ -11,6 +11,21 @@ namespace BelraBex
         /// <summary>The data server: the PMS's reads and writes of its records.</summary>
         public static readonly SdlDBServer DBServer = new SdlDBServer();
 
+        /// <summary>Whether this program's database side has been started.</summary>
+        public static bool Active { get; set; }
+
+        /// <summary>The program that started the database side.</summary>
+        public static ShAppTypes AppType { get; private set; }
+
+        /// <summary>Starts the database side for the program: the connection, and the cache of the configured venue.</summary>
+        public SdlDB(ShAppTypes pAppType)
+        {
+            AppType = pAppType;
+            using (DatabaseHandlers.DatabaseHandler.GetDatabaseHandler()) { }
+            SdlCache.ResetAll();
+            WriteLog(pAppType + " started for venue " + SdlCache.ActiveVenue.VenueID + " (" + SdlCache.ActiveVenue.Name + ")", LogType.Aurora);
+        }
+
         public static DataTable GetDataSetTable(DataSet pDataSet)
         {
             return pDataSet.Tables[0];
@@ -40,6 +55,12 @@ namespace BelraBex
 
     public class SdlDBServer
     {
+        /// <summary>Clears the server's cache: the data server and its programs share SdlCache in this process.</summary>
+        public void ResetCache()
+        {
+            SdlCache.ResetAll();
+        }
+
         private static T load<T>(string pTable, string pKey, int pID) where T : new()
         {
             T item = new T();

@@ -1,7 +1,5 @@
 #region Usings
 using SBase;
-using GarletorBase.LordaliaWCF.Enums;
-using GarletorBase;
 using BelraBex;
 using System;
 using System.Collections.Generic;
@@ -19,7 +17,7 @@ namespace WEBHOST.Attributes
             {
                 if (!SBase.Utils.IsSharedServer())
                 {
-                    if (!GarletorCache.IsLordaliaDevelopmentPC() || System.Environment.MachineName.ToUpper() == "DEVBOX-PC")
+                    if (!SdlCache.IsLordaliaDevelopmentPC() || System.Environment.MachineName.ToUpper() == "DEVBOX-PC")
                     {
                         string AbsoluteURL = pRequest.RequestUri.AbsoluteUri;
                         string Method = pRequest.Method.Method.ToUpper();
@@ -29,11 +27,11 @@ namespace WEBHOST.Attributes
                             SBase.Utils.WriteLog("Attempting Cache Reload", SBase.Utils.LogType.Aurora);
                             SBase.Utils.WriteLog(Method + " - " + AbsoluteURL, SBase.Utils.LogType.Aurora);
                         }
-                        if (!GarletorBase.GarletorDB.Active)
+                        if (!SdlDB.Active)
                         {
-                            GarletorBase.GarletorDB.WriteLog("Server Started", GarletorBase.GarletorDB.LogType.Aurora);
-                            new GarletorBase.GarletorDB(ShAppTypes.WEBHOST);
-                            GarletorBase.GarletorDB.Active = true;
+                            SdlDB.WriteLog("Server Started", SdlDB.LogType.Aurora);
+                            new SdlDB(ShAppTypes.WEBHOST);
+                            SdlDB.Active = true;
                         }
                         if (Method == "POST" || Method == "PUT" || Method == "DELETE")
                         {
@@ -68,14 +66,14 @@ namespace WEBHOST.Attributes
                             {
                                 if (Debug)
                                 {
-                                    GarletorBase.GarletorDB.WriteLog("Cache Reloaded - " + AbsoluteURL, GarletorBase.GarletorDB.LogType.Aurora);
+                                    SdlDB.WriteLog("Cache Reloaded - " + AbsoluteURL, SdlDB.LogType.Aurora);
                                 }
-                                GarletorDB.DBServer.ResetCache();
+                                SdlDB.DBServer.ResetCache();
                             }
                         }
                     }
                 }
-                GarletorCache.ResetAll();
+                SdlCache.ResetAll();
             }
             catch (Exception pE)
             {

@@ -14,7 +14,7 @@ namespace WEBHOST.Attributes
         {
             try
             {
-                if(!GarletorCache.IsLordaliaDevelopmentPC() || System.Environment.MachineName.ToUpper() == "DEVBOX-PC")
+                if(!SdlCache.IsLordaliaDevelopmentPC() || System.Environment.MachineName.ToUpper() == "DEVBOX-PC")
                 {
                     /*
                      * Leave these here to check the URLS Used

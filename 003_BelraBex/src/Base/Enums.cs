@@ -1,5 +1,8 @@
 namespace SBase
 {
+    /// <summary>The PMS's programs, each starting the database side for itself.</summary>
+    public enum ShAppTypes { PMS, WEBHOST }
+
     public static class Enums
     {
         public enum TransactionTypes { Normal = 0, Income = 1, Expense = 2, OpenBalance = 3 }
