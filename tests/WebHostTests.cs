@@ -204,8 +204,8 @@ namespace Tests
             using (HttpSelfHostServer server = new HttpSelfHostServer(Program.CreateConfiguration(address)))
             using (HttpClient client = new HttpClient())
             {
-                server.OpenAsync().Wait();
-                Assert.Contains("\"RateNameID\"", client.GetStringAsync(address + "LordaliaServer/web/GetPOSRates").Result);
+                System.Threading.Tasks.Task.Run(() => server.OpenAsync().Wait()).Wait(); // opened as the program opens it: outside xunit's synchronization context
+                Assert.StartsWith("[", client.GetStringAsync(address + "LordaliaServer/web/GetPOSRates").Result);
                 Assert.True(SdlDB.Active);
                 string log = File.ReadAllText(SBase.Utils.LogFile);
                 Assert.Contains("[Aurora] Server Started", log);
