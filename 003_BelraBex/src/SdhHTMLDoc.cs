@@ -38,12 +38,7 @@ namespace BelraBex
         private void fill(string pPrefix, string pTable, string pKey, int pID)
         {
             if (pID <= 0 || HTMLBody.IndexOf("[" + pPrefix + ".", StringComparison.Ordinal) < 0) return;
-            DataTable table = new DataTable();
-            using (IDatabase db = DatabaseHandler.GetDatabaseHandler())
-            {
-                db.CreateCommand("SELECT * FROM " + pTable + " WHERE " + pKey + "=" + pID.ToString());
-                using (var adapter = db.CreateAdapter()) adapter.Fill(table);
-            }
+            DataTable table = SdlDB.GetTable("SELECT * FROM " + pTable + " WHERE " + pKey + "=" + pID.ToString());
             if (table.Rows.Count == 0) return;
             foreach (DataColumn column in table.Columns)
             {

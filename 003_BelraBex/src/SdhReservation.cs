@@ -142,7 +142,7 @@ namespace BelraBex
         /// <summary>The first and last name of the reservation's guest.</summary>
         public static string GetGuestName(int pReservationID)
         {
-            return Convert.ToString(SdlDB.Scalar("SELECT TRIM(CONCAT(COALESCE(c.Firstname,''),' ',COALESCE(c.Lastname,''))) FROM SdReservations r" +
+            return Convert.ToString(SdlDB.Scalar("SELECT " + SdlDB.FullNameSql("c") + " FROM SdReservations r" +
                                                  " JOIN SdContacts c ON c.ContactID=r.ContactID WHERE r.ReservationID=" + pReservationID.ToString()));
         }
     }

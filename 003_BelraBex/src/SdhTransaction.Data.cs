@@ -247,10 +247,7 @@ namespace BelraBex {
 		}
 
 		private void updateReceiptID(int pReceiptID) {
-			using (IDatabase db = DatabaseHandler.GetDatabaseHandler()) {
-				db.CreateCommand("UPDATE SdTransactions SET ReceiptID=" + Utils.SQLSetIdStr(pReceiptID) + " WHERE TransactionID=" + mTransactionID.ToString());
-				db.ExecuteNonQuery();
-			}
+			SdlDB.Execute("UPDATE SdTransactions SET ReceiptID=" + Utils.SQLSetIdStr(pReceiptID) + " WHERE TransactionID=" + mTransactionID.ToString());
 		}
 
 		/// <summary>
@@ -272,12 +269,9 @@ namespace BelraBex {
 		/// <summary>The reservation's balance: the sum of its transactions that are not cancelled.</summary>
 		public static void UpdateBalances(int pReservationID) {
 			if (pReservationID <= 0) return;
-			using (IDatabase db = DatabaseHandler.GetDatabaseHandler()) {
-				db.CreateCommand("UPDATE SdReservations SET Balance=(SELECT COALESCE(SUM(Amount),0) FROM SdTransactions" +
-				                 " WHERE ReservationID=" + pReservationID.ToString() + " AND Cancel_TransactionID IS NULL)" +
-				                 " WHERE ReservationID=" + pReservationID.ToString());
-				db.ExecuteNonQuery();
-			}
+			SdlDB.Execute("UPDATE SdReservations SET Balance=(SELECT COALESCE(SUM(Amount),0) FROM SdTransactions" +
+			              " WHERE ReservationID=" + pReservationID.ToString() + " AND Cancel_TransactionID IS NULL)" +
+			              " WHERE ReservationID=" + pReservationID.ToString());
 		}
 	}
 }

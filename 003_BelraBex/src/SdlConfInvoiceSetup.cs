@@ -1,6 +1,3 @@
-using DatabaseHandlers;
-using DatabaseHandlers.DatabaseInterface;
-
 namespace BelraBex
 {
     /// <summary>The venue's conference invoice setup, one row of SdConfInvoiceSetup per venue.</summary>
@@ -17,11 +14,7 @@ namespace BelraBex
         public bool Save(bool pIsNew)
         {
             if (!pIsNew) return true;
-            using (IDatabase db = DatabaseHandler.GetDatabaseHandler())
-            {
-                db.CreateCommand("INSERT INTO SdConfInvoiceSetup (VenueID) VALUES (" + mVenueID.ToString() + ")");
-                return db.ExecuteNonQuery() == 1;
-            }
+            return SdlDB.Execute("INSERT INTO SdConfInvoiceSetup (VenueID) VALUES (" + mVenueID.ToString() + ")") == 1;
         }
     }
 }

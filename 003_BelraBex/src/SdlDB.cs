@@ -42,6 +42,12 @@ namespace BelraBex
             }
         }
 
+        /// <summary>The SQL of the first and last name of the row of the table alias, e.g. of a contact or a user.</summary>
+        public static string FullNameSql(string pAlias)
+        {
+            return "TRIM(CONCAT(COALESCE(" + pAlias + ".Firstname,''),' ',COALESCE(" + pAlias + ".Lastname,'')))";
+        }
+
         public static string SQLSetIdStr(int pID)
         {
             return SBase.Utils.SQLSetIdStr(pID);
@@ -96,7 +102,7 @@ namespace BelraBex
         {
             DataTable table = GetTable("SELECT * FROM " + pTable + " WHERE " + pWhere);
             if (table.Rows.Count == 0) return false;
-            fill(pTarget, table.Rows[0], pPrivateFields);
+            Fill(pTarget, table.Rows[0], pPrivateFields);
             return true;
         }
 
@@ -107,13 +113,14 @@ namespace BelraBex
             foreach (DataRow row in GetTable(pSql).Rows)
             {
                 T item = new T();
-                fill(item, row, false);
+                Fill(item, row, false);
                 list.Add(item);
             }
             return list;
         }
 
-        private static void fill(object pTarget, DataRow pRow, bool pPrivateFields)
+        /// <summary>Sets the object's members from the row's columns of the same names, as LoadRow does.</summary>
+        public static void Fill(object pTarget, DataRow pRow, bool pPrivateFields)
         {
             foreach (DataColumn column in pRow.Table.Columns)
             {

@@ -474,14 +474,11 @@ namespace BelraBex
 
     /// <summary>Loads the venue's row from SdVenues: each column into the field of its name, the others below.</summary>
     public SdlVenueInfo(int pVenueID) {
-      if (!SdlDB.LoadRow(this, "SdVenues", "VenueID=" + pVenueID.ToString(), true))
+      DataTable table = SdlDB.GetTable("SELECT * FROM SdVenues WHERE VenueID=" + pVenueID.ToString());
+      if (table.Rows.Count == 0)
         throw new Exception("No venue with VenueID=" + pVenueID.ToString());
-      DataTable table = new DataTable();
-      using (IDatabase Database = DatabaseHandler.GetDatabaseHandler()) {
-        Database.CreateCommand("SELECT * FROM SdVenues WHERE VenueID=" + pVenueID.ToString(), null);
-        using (var adapter = Database.CreateAdapter()) adapter.Fill(table);
-      }
       DataRow r = table.Rows[0];
+      SdlDB.Fill(this, r, true);
       mConfInvoiceSetup = new SdlConfInvoiceSetup(pVenueID);
       mDepositDue = GetInt(r, "DepositDays");
       mVenueApps = GetInt(r, "MayRun");

@@ -48,7 +48,7 @@ namespace SuReports.Cashup
         /// <summary>Per listed user, the payments of the user's cashups of the day.</summary>
         public DataTable GetCashupManagementSummaryReport(List<CashupManagement.ManagementUsersData> pCashupList, DateTime pCashupDate)
         {
-            return ReportQuery.Run("SELECT u.UserID, TRIM(CONCAT(COALESCE(u.Firstname,''),' ',COALESCE(u.Lastname,''))) AS UserName, COUNT(t.TransactionID) AS Payments, COALESCE(-SUM(t.Amount),0) AS Amount" +
+            return ReportQuery.Run("SELECT u.UserID, " + SdlDB.FullNameSql("u") + " AS UserName, COUNT(t.TransactionID) AS Payments, COALESCE(-SUM(t.Amount),0) AS Amount" +
                                    " FROM SdUsers u LEFT JOIN SdCashups c ON c.UserID=u.UserID AND DATE(c.CashupDate)=DATE({0})" +
                                    " LEFT JOIN SdTransactions t ON t.CashUpNumber=c.CashUpID AND t.PaymentTypeID IS NOT NULL AND t.Cancel_TransactionID IS NULL" +
                                    " WHERE " + ReportQuery.In("u.UserID", pCashupList.Select(u => u.UserID).DefaultIfEmpty(-1).ToList()) + " GROUP BY u.UserID, UserName ORDER BY u.UserID", pCashupDate);

@@ -59,7 +59,7 @@ namespace SuReports.Day_End
         /// <summary>Per reservation arriving after the ledger date, the payments it had received by then.</summary>
         public DataTable doDepositLedgerPrint(DayEndAnalysisClass.DepositLedgerPrintingData pData)
         {
-            return ReportQuery.Run("SELECT r.ReservationID, TRIM(CONCAT(COALESCE(c.Firstname,''),' ',COALESCE(c.Lastname,''))) AS Guest, r.DateArrival, -SUM(t.Amount) AS Deposits" +
+            return ReportQuery.Run("SELECT r.ReservationID, " + SdlDB.FullNameSql("c") + " AS Guest, r.DateArrival, -SUM(t.Amount) AS Deposits" +
                                    " FROM SdReservations r JOIN SdTransactions t ON t.ReservationID=r.ReservationID LEFT JOIN SdContacts c ON c.ContactID=r.ContactID" +
                                    " WHERE r.IsActive=1 AND r.DateArrival>{0} AND t.PaymentTypeID IS NOT NULL AND t.Cancel_TransactionID IS NULL AND t.DateCreated<={0}" +
                                    " GROUP BY r.ReservationID, Guest, r.DateArrival ORDER BY r.DateArrival, r.ReservationID", pData.LedgerDate.ToEndOfDay());
@@ -82,7 +82,7 @@ namespace SuReports.Day_End
         /// <summary>Per reservation, the balance of its guest's transactions (not those on an account) up to the ledger date.</summary>
         public DataTable doGuestLedgerPrint(DayEndAnalysisClass.GuestLedgerPrintingData pData)
         {
-            return ReportQuery.Run("SELECT r.ReservationID, TRIM(CONCAT(COALESCE(c.Firstname,''),' ',COALESCE(c.Lastname,''))) AS Guest, r.DateArrival, r.DateDepart, SUM(t.Amount) AS Balance" +
+            return ReportQuery.Run("SELECT r.ReservationID, " + SdlDB.FullNameSql("c") + " AS Guest, r.DateArrival, r.DateDepart, SUM(t.Amount) AS Balance" +
                                    " FROM SdReservations r JOIN SdTransactions t ON t.ReservationID=r.ReservationID LEFT JOIN SdContacts c ON c.ContactID=r.ContactID" +
                                    " WHERE t.AccountID IS NULL AND t.Cancel_TransactionID IS NULL AND t.DateEffective<={0}" +
                                    " GROUP BY r.ReservationID, Guest, r.DateArrival, r.DateDepart HAVING {1} OR SUM(t.Amount)<>0 ORDER BY r.ReservationID",
