@@ -12,6 +12,8 @@ namespace WEBHOST
         {
             HttpSelfHostConfiguration config = new HttpSelfHostConfiguration(pBaseAddress);
             config.Routes.MapHttpRoute("web", "LordaliaServer/web/{action}", new { controller = "WEB" });
+            // Mono's HttpListener holds a pool thread for every pending request; the default (100 per processor) uses the whole pool up.
+            config.MaxConcurrentRequests = 8;
             return config;
         }
 
