@@ -198,14 +198,14 @@ namespace Tests
         [Fact]
         public void FirstCallStartsTheServerAndAPostReloadsTheCache()
         {
-            TestDb.Init();
+            TestDb.Add("INSERT INTO SdRateNames (RateNameID, Name) VALUES ({0}, 'Rate {0}')");
             File.Delete(SBase.Utils.LogFile);
             string address = "http://localhost:8097/";
             using (HttpSelfHostServer server = new HttpSelfHostServer(Program.CreateConfiguration(address)))
             using (HttpClient client = new HttpClient())
             {
                 System.Threading.Tasks.Task.Run(() => server.OpenAsync().Wait()).Wait(); // opened as the program opens it: outside xunit's synchronization context
-                Assert.StartsWith("[", client.GetStringAsync(address + "LordaliaServer/web/GetPOSRates").Result);
+                Assert.Contains("\"RateNameID\"", client.GetStringAsync(address + "LordaliaServer/web/GetPOSRates").Result);
                 Assert.True(SdlDB.Active);
                 string log = File.ReadAllText(SBase.Utils.LogFile);
                 Assert.Contains("[Aurora] Server Started", log);
