@@ -84,6 +84,28 @@ namespace Tests
         }
 
         [Fact]
+        public void DownloadKeepsEachChildPriceAndEachNightsExpenseTypeAndConvertsForeignAmounts()
+        {
+            int crsFolio = TestDb.Add("INSERT INTO SdChannels (ChannelID, VenueID, CurrencyNumber) VALUES ({0}, 800, 840);" +
+                                      "INSERT INTO SdCurrencies (CurrencyID, CurrencyNumber, ExchangeRate, ExchangeRateDate) VALUES ({0}, 840, 2, CURDATE())");
+            KeyValuePair<string, object> booking = pending(crsFolio, new SPMS2CRS.SdlContact { FirstName = "Fay", LastName = "Foreign" });
+            DownloadInfo info = (DownloadInfo)booking.Value;
+            info.Reservation.ChannelID = crsFolio;
+            info.Reservation.PricePerDayChild1 = 100;
+            info.Reservation.PricePerDayChild2 = 50;
+            info.Reservation.PricePerDayChild3 = 25;
+            info.Transactions = new[] { info.Transactions[0], new SdlTransaction { TransactionID = crsFolio + 1, ExpenseTypeID = 1, Nights = 2, Amount = 40, DateEffective = new DateTime(2027, 5, 1) } };
+
+            runInterface(crsFolder(booking));
+
+            SdhReservation res = new SdhReservation();
+            Assert.True(res.LoadByCRSFolio(crsFolio, 800));
+            Assert.Equal("100.0000 50.0000 25.0000", TestDb.Value("SELECT CONCAT(Child1pp,' ',Child2pp,' ',Child3pp) FROM SdCustomRates WHERE CustomRateID={0}", res.CustomRateID));
+            Assert.Equal(new[] { "0 500.0000", "0 500.0000", "7 20.0000", "7 20.0000" },
+                         SdlDB.Query("SELECT CONCAT(IFNULL(ExpenseTypeID,0),' ',Amount) FROM SdTransactions WHERE ReservationID=" + res.ReservationID + " ORDER BY ExpenseTypeID, DateEffective", r => r.GetString(0)));
+        }
+
+        [Fact]
         public void ReservationWithoutContactIsLoggedAndSkipped()
         {
             int crsFolio = folio();

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using BelraBex;
@@ -48,6 +49,7 @@ namespace DallaRio
             {
                 if (SdlCache.IsSymDSSlave())
                 {
+                    mCRSIsBusy = false;
                     return;
                 }
 
@@ -660,7 +662,10 @@ namespace DallaRio
 
                 return true;
             }
-            catch { }
+            catch (Exception ex)
+            {
+                writeLog("", ex);
+            }
 
             return false;
         }
@@ -797,7 +802,7 @@ namespace DallaRio
                 return true;
             }
 
-            return false;
+            return true;
         }
 
         private void doTranCurrencyExchange(ref SdhTransaction pPmsTran, SdhCurrency pCurrency)
@@ -843,11 +848,11 @@ namespace DallaRio
             if (pCRS_T.ExpenseTypeID < 1000)
             {
                 if (pCRS_T.ExpenseTypeID == 1)
-                    pCRS_T.ExpenseTypeID = 7;
+                    pTran.ExpenseTypeID = 7;
                 else if (pCRS_T.ExpenseTypeID == 7)
-                    pCRS_T.ExpenseTypeID = 1;
-
-                pTran.ExpenseTypeID = pCRS_T.ExpenseTypeID;
+                    pTran.ExpenseTypeID = 1;
+                else
+                    pTran.ExpenseTypeID = pCRS_T.ExpenseTypeID;
                 return;
             }
 
@@ -1808,11 +1813,11 @@ namespace DallaRio
                                 }
                                 if (Child2 > 0 || CRSRes.NoChargeChild2)
                                 {
-                                    vCusRate.Child1pp = CRSRes.NoChargeChild2 ? 0 : Child2;
+                                    vCusRate.Child2pp = CRSRes.NoChargeChild2 ? 0 : Child2;
                                 }
                                 if (Child3 > 0 || CRSRes.NoChargeChild3)
                                 {
-                                    vCusRate.Child1pp = CRSRes.NoChargeChild3 ? 0 : Child3;
+                                    vCusRate.Child3pp = CRSRes.NoChargeChild3 ? 0 : Child3;
                                 }
                                 vCusRate.RateType = (short)SdhCustomRate.RateTypes.PerPerson;
                             }
@@ -2164,7 +2169,7 @@ namespace DallaRio
 
                     #region Desirialize and set reservation
                     memStream = new MemoryStream(m_bytes);
-                    binFormatter = new BinaryFormatter();
+                    binFormatter = new BinaryFormatter { Binder = new CRSContractBinder() };
                     info = (DownloadInfo)binFormatter.Deserialize(memStream);
                     memStream.Close();
                     #endregion
@@ -2628,5 +2633,26 @@ namespace DallaRio
         #endregion
 
         #endregion
+
+        /// <summary>Lets the CRS's bytes become only the CRS contract's own types and the plain values and lists they hold.</summary>
+        private class CRSContractBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName);
+                if (type == null || !isContractType(type))
+                    throw new SerializationException("Unexpected type in CRS data: " + typeName);
+                return type;
+            }
+
+            private static bool isContractType(Type pType)
+            {
+                if (pType.IsArray)
+                    return isContractType(pType.GetElementType());
+                if (pType.IsGenericType)
+                    return pType.GetGenericTypeDefinition() == typeof(List<>) && pType.GetGenericArguments().All(isContractType);
+                return pType.Namespace == typeof(DownloadInfo).Namespace || pType.IsPrimitive || pType == typeof(string) || pType == typeof(decimal) || pType == typeof(DateTime);
+            }
+        }
     } 
 }

@@ -1005,6 +1005,8 @@ CREATE TABLE SdCustomRates (
   Unit DECIMAL(18,4),
   Adultpp DECIMAL(18,4),
   Child1pp DECIMAL(18,4),
+  Child2pp DECIMAL(18,4),
+  Child3pp DECIMAL(18,4),
   IsPackage BOOLEAN NOT NULL DEFAULT 0
 );
 

@@ -137,6 +137,8 @@ namespace BelraBex
         public decimal Unit { get; set; }
         public decimal Adultpp { get; set; }
         public decimal Child1pp { get; set; }
+        public decimal Child2pp { get; set; }
+        public decimal Child3pp { get; set; }
         public bool IsPackage { get; set; }
     }
 
@@ -182,7 +184,7 @@ namespace BelraBex
             if (pRes.CustomRateID > 0)
             {
                 SdhCustomRate rate = SdlDB.DBServer.LoadCustomRates(pRes.CustomRateID);
-                return rate.RateType == (short)SdhCustomRate.RateTypes.Unit ? rate.Unit : rate.Adultpp * pRes.Adults + rate.Child1pp * (pRes.Child1 + pRes.Child2 + pRes.Child3);
+                return rate.RateType == (short)SdhCustomRate.RateTypes.Unit ? rate.Unit : rate.Adultpp * pRes.Adults + rate.Child1pp * pRes.Child1 + rate.Child2pp * pRes.Child2 + rate.Child3pp * pRes.Child3;
             }
             return Convert.ToDecimal(SdlDB.Scalar("SELECT Amount FROM SdMonthRates WHERE RateNameID=" + pRes.RateNameID + " AND ProductTypeID=" + SdhProducts.GetProductTypeID(pRes.ProductID) +
                                                   " AND RateYear=" + pNight.Year + " AND RateMonth=" + pNight.Month) ?? 0m);
