@@ -218,12 +218,15 @@ namespace Tests
         }
 
         [Fact]
-        public void RequestsWithoutOriginOrFromUntrustedUrlsAreNotTrusted()
+        public void OnlyRequestsFromATrustedOriginAreTrusted()
         {
             Assert.False(TrustRequestActionFilterEvents.TrustedUserRequest(new HttpRequestMessage(HttpMethod.Get, "http://127.0.0.1/LordaliaServer/web/GetPOSRates")));
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, "http://untrusted.example/LordaliaServer/web/GetPOSRates");
             request.Headers.Add("Origin", "http://untrusted.example");
             Assert.False(TrustRequestActionFilterEvents.TrustedUserRequest(request));
+            request = new HttpRequestMessage(HttpMethod.Get, "http://127.0.0.1/LordaliaServer/web/GetPOSRates");
+            request.Headers.Add("Origin", "https://services.hostingportal.example");
+            Assert.True(TrustRequestActionFilterEvents.TrustedUserRequest(request));
         }
     }
 }

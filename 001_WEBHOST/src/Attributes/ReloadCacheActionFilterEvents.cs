@@ -62,7 +62,7 @@ namespace WEBHOST.Attributes
                             {
                                 IgnoreReload.Add(URL.ToLower());
                             }
-                            if (!IgnoreReload.Contains(AbsoluteURL.ToLower()))
+                            if (!IgnoreReload.Contains(pRequest.RequestUri.AbsolutePath.ToLower()))
                             {
                                 if (Debug)
                                 {

@@ -43,7 +43,7 @@ namespace WEBHOST.Attributes
                         {
                             Trusted.Add(URL.ToLower());
                         }
-                        return Trusted.Contains(AbsoluteURL.ToLower());
+                        return pRequest.Headers.GetValues("Origin").Any(Origin => Uri.TryCreate(Origin, UriKind.Absolute, out Uri OriginURL) && Trusted.Any(URL => URL.StartsWith(OriginURL.Authority.ToLower() + "/")));
                     }
                     else
                     {
