@@ -29,6 +29,49 @@ namespace Tests
         }
 
         [Fact]
+        public void ChargeIsSavedUnderACultureWithADecimalComma()
+        {
+            int res = addReservation();
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            SdhTransaction charge = new SdhTransaction { ReservationID = res, ProductID = 801, Amount = 100, Tax1 = 13 };
+            try { Assert.True(charge.SaveResTran(1)); }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+
+            Assert.Equal("100.0000 13.0000 14.9400", TestDb.Value("SELECT CONCAT(Amount,' ',Tax1,' ',Tax1Perc) FROM SdTransactions WHERE TransactionID={0}", charge.TransactionID));
+        }
+
+        [Fact]
+        public void FiscalDeviceChargeOfATaxExemptContactKeepsItsTaxOffAndMayHaveNoQuantity()
+        {
+            int res = addReservation();
+            SdlDB.Execute("UPDATE SdContacts SET BuyerLPONumber='LPO-1' WHERE ContactID=" + res + "; INSERT INTO SdInterfaces (VenueID, ESDDeviceID) VALUES (800, 1)");
+            SdlCache.ResetAll();
+            SdhTransaction charge = new SdhTransaction { ReservationID = res, ProductID = 800, Amount = 1000, Tax1 = 130, Quantity = 0 };
+            try { Assert.True(charge.SaveResTran(1)); }
+            finally { SdlDB.Execute("DELETE FROM SdInterfaces WHERE VenueID=800"); SdlCache.ResetAll(); }
+
+            Assert.Equal("861.3000 0.0000 C2", TestDb.Value("SELECT CONCAT(Amount,' ',Tax1,' ',TaxLabel) FROM SdTransactions WHERE TransactionID={0}", charge.TransactionID));
+            Assert.Equal(10m, TestDb.Value("SELECT Amount FROM SdTransactions WHERE LevySource_TransactionID={0}", charge.TransactionID));
+        }
+
+        [Fact]
+        public void CancellingOnlyTheAccommodationLeavesTheOtherChargesAndTheBalance()
+        {
+            int res = addReservation();
+            int extras = TestDb.Add("INSERT INTO SdProductTypes (ProductTypeID, Name, IsAccommodation) VALUES ({0}, 'Extras', 0); INSERT INTO SdProducts (ProductID, ProductTypeID, Name) VALUES ({0}, {0}, 'Wine')");
+            SdlCache.ResetAll();
+            new SdhTransaction { ReservationID = res, ProductID = 800, Amount = 1000, Tax1 = 130 }.SaveResTran(1);
+            new SdhTransaction { ReservationID = res, ProductID = extras, Amount = 200 }.SaveResTran(1);
+
+            SdlDB.DBServer.CancelAllTransactions1(res, true, "Room moved", false, 1, false);
+
+            Assert.Equal(new[] { "Room with levy -990.0000", "Tourism levy -10.0000", "Wine 200.0000" },
+                         SdlDB.Query("SELECT CONCAT(Comments,' ',Amount) FROM SdTransactions WHERE ReservationID=" + res + " AND (Cancel_TransactionID IS NULL OR Amount < 0) ORDER BY Comments", r => r.GetString(0)));
+            Assert.Equal(1200m, TestDb.Value("SELECT Balance FROM SdReservations WHERE ReservationID={0}", res));
+        }
+
+        [Fact]
         public void PaymentIsStoredNegativeWithReceiptAndBalance()
         {
             int res = addReservation();

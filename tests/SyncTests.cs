@@ -52,6 +52,19 @@ namespace Tests
             Assert.Contains("Dear G" + res + ", see you on " + DateTime.Today.AddDays(41).ToString("dd MMM yyyy") + " at Test Lodge", mail);
         }
 
+        [Fact]
+        public void DocumentForAnAgentWithoutContactsGoesToTheAgentsEmail()
+        {
+            setRule(1, 44);
+            int agent = TestDb.Add("INSERT INTO SdAccounts (AccountID, Name, emailAddress) VALUES ({0}, 'Agent {0}', 'agent{0}@agent.example')");
+            int other = TestDb.Add("INSERT INTO SdAccounts (AccountID, Name, emailAddress) VALUES ({0}, 'Other {0}', 'other{0}@other.example')");
+            addGuest(44, 46, "UPDATE SdReservations SET AgentID=" + agent + ", OtherAccID=" + other + " WHERE ReservationID={0};");
+
+            Assert.True(SyncAutoDocs.Sync());
+
+            Assert.Contains("To: agent" + agent + "@agent.example", File.ReadAllText(Directory.GetFiles(Mail).Single()));
+        }
+
         [Theory]
         [InlineData(1, 0)] // arrivals in 60 days
         [InlineData(3, 1)] // departures 80 days ago
@@ -120,6 +133,27 @@ namespace Tests
             try { Assert.False(SdlContact.RetrieveBDCGuestReviews(out errorMsg)); }
             finally { SdlDB.Execute("DELETE FROM SdInterfaces WHERE VenueID=800"); SdlCache.ResetAll(); }
             Assert.Contains("/nonexistent/crs", errorMsg);
+        }
+
+        [Fact]
+        public void SupportSyncSavesTheVenueUnderACultureWithADecimalCommaAndReturnsFalseWhenTheSupportDeskFails()
+        {
+            TestDb.Init();
+            TestDb.Folder("test-out");
+            SdlDB.Execute("UPDATE SdVenues SET Version='old' WHERE VenueID=800");
+            SdlCache.ResetAll();
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try { Assert.True(SyncSHD.Sync()); }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+            Assert.Equal(typeof(SdlVenueInfo).Assembly.GetName().Version.ToString(), TestDb.Value("SELECT Version FROM SdVenues WHERE VenueID=800"));
+
+            Directory.Delete("test-out", true);
+            bool? sent = null;
+            System.Threading.Thread sync = new System.Threading.Thread(() => sent = SyncSHD.Sync());
+            sync.Start();
+            sync.Join();
+            Assert.Equal(false, sent);
         }
 
         [Fact]

@@ -63,7 +63,8 @@ namespace BelraBex
             string owner = pReservationID > 0 ? "Res" + pReservationID : pContactID > 0 ? "Contact" + pContactID : "Account" + pAccountID;
             Directory.CreateDirectory(DocumentFolder);
             string pdf = Path.Combine(DocumentFolder, owner + "_" + string.Join("_", pDoc.Name.Split(Path.GetInvalidFileNameChars())) + ".pdf");
-            string html = Path.GetTempFileName() + ".html";
+            string temp = Path.GetTempFileName();
+            string html = temp + ".html";
             File.WriteAllText(html, pDoc.HTMLBody);
             try
             {
@@ -83,6 +84,7 @@ namespace BelraBex
             finally
             {
                 File.Delete(html);
+                File.Delete(temp);
             }
             return pdf;
         }

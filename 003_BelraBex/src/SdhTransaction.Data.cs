@@ -251,11 +251,13 @@ namespace BelraBex {
 		}
 
 		/// <summary>
-		/// Cancels each transaction of the reservation that is not cancelled: a reversing row of the opposite amount
-		/// is added, and each of the two names the other in Cancel_TransactionID.
+		/// Cancels each transaction of the reservation that is not cancelled (or only its accommodation and their levies): a reversing
+		/// row of the opposite amount is added, and each of the two names the other in Cancel_TransactionID.
 		/// </summary>
-		public static void CancelAllTransactions(int pReservationID, int pUserID, string pReason) {
-			foreach (int id in SdlDB.Query("SELECT TransactionID FROM SdTransactions WHERE Cancel_TransactionID IS NULL AND ReservationID=" + pReservationID.ToString(), r => r.GetInt32(0))) {
+		public static void CancelAllTransactions(int pReservationID, int pUserID, string pReason, bool pOnlyAccommodation = false, bool pUpdateBalances = true) {
+			string accommodation = " AND COALESCE(LevySource_TransactionID, TransactionID) IN (SELECT t.TransactionID FROM SdTransactions t JOIN SdProducts p ON p.ProductID=t.ProductID" +
+			                       " JOIN SdProductTypes y ON y.ProductTypeID=p.ProductTypeID WHERE y.IsAccommodation=1)";
+			foreach (int id in SdlDB.Query("SELECT TransactionID FROM SdTransactions WHERE Cancel_TransactionID IS NULL AND ReservationID=" + pReservationID.ToString() + (pOnlyAccommodation ? accommodation : ""), r => r.GetInt32(0))) {
 				string reversal = SdlSequence.GetNextValue("SdTransactions").ToString();
 				SdlDB.Execute("CREATE TEMPORARY TABLE CancelTran AS SELECT * FROM SdTransactions WHERE TransactionID=" + id + ";" +
 				              "UPDATE CancelTran SET TransactionID=" + reversal + ", Amount=-Amount, Tax1=-Tax1, ReceiptID=NULL, Cancel_TransactionID=" + id +
@@ -263,7 +265,7 @@ namespace BelraBex {
 				              "INSERT INTO SdTransactions SELECT * FROM CancelTran; DROP TEMPORARY TABLE CancelTran;" +
 				              "UPDATE SdTransactions SET Cancel_TransactionID=" + reversal + " WHERE TransactionID=" + id);
 			}
-			UpdateBalances(pReservationID);
+			if (pUpdateBalances) UpdateBalances(pReservationID);
 		}
 
 		/// <summary>The reservation's balance: the sum of its transactions that are not cancelled.</summary>

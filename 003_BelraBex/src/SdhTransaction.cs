@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Data.Common;
+using System.Globalization;
 using System.Linq;
 
 using SBase;
@@ -168,6 +169,7 @@ namespace BelraBex {
 				}
 
 				if (SdlCache.Interfaces.ESDDeviceID == (int)Enums.FiscalDevice.ZIMRA) {
+					decimal amountBeforeExemption = mAmount;
 					if (TaxLabel != Enums.TaxLabels.C2.ToString() && PaymentTypeID <= 0) {
 						bool isTabExempt = false;
 						if (PosTabID > 0) {
@@ -200,14 +202,14 @@ namespace BelraBex {
 					}
 
 					if (SdlCache.Interfaces.ESDDeviceID == (int)Enums.FiscalDevice.ZIMRA && ProductID > 0) {
-						Amount = originalAmount;
+						Amount = originalAmount - (amountBeforeExemption - mAmount); //keeps the tax taken off a tax-exempt tab, account or contact
 						UnitPrice = originalUnitPrice;
 
 						if (!SdlCache.ListIsNullOrEmpty(mLevyTrans)) {
 							for (int i = 0; i < mLevyTrans.Count; i++) {
 								Amount -= mLevyTrans[i].Amount;
 							}
-							UnitPrice = Amount / Quantity;
+							UnitPrice = Quantity > 0 ? Amount / Quantity : Amount;
 						}
 					}
 				}
@@ -401,7 +403,7 @@ namespace BelraBex {
 	                                    Tables.SQLString("SdTransactions", "POSComment", mPOSComment, true) + "," +
 	                                    SBase.Utils.SQLSetIdStr(mCancelTransactionID) + "," +
 	                                    "@UnitPrice," +
-	                                    mTax1Perc.ToString() + "," +
+	                                    mTax1Perc.ToString(CultureInfo.InvariantCulture) + "," +
 	                                    SBase.Utils.SQLSetIdStr(mCRSPaymentNo) + "," +
 	                                    SBase.Utils.SQLSetIdStr(mCRSChargeNo) + "," +
 	                                    SBase.Utils.SQLSetIdStr(mPOSRevenueID) + "," +

@@ -191,7 +191,7 @@ namespace BelraBex
 
         public void CancelAllTransactions1(int pReservationID, bool pOnlyAccommodation, string pReason, bool pUpdateBalances, int pUserID, bool pFromInterface)
         {
-            SdhTransaction.CancelAllTransactions(pReservationID, pUserID, pReason);
+            SdhTransaction.CancelAllTransactions(pReservationID, pUserID, pReason, pOnlyAccommodation, pUpdateBalances);
         }
 
         public void UpdateBalances(int pReservationID) { SdhTransaction.UpdateBalances(pReservationID); }

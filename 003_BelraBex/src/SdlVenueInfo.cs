@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Windows.Forms;
 using SBase;
 using System.Data;
@@ -92,7 +93,7 @@ namespace BelraBex
         sql = sql + ") VALUES (" + SBase.Utils.SQLSetIdStr(mVenueID)               //1
           +","+SBase.Utils.SQLSetIdStr(mAccountID)
           +","+SBase.Utils.SQLString(mTimeArrive.Trim(), false)+","+SBase.Utils.SQLString(mTimeDepart.Trim(), false)+","          //3
-          +mDepositPercentage.ToString()+",";                                                  //5
+          +mDepositPercentage.ToString(CultureInfo.InvariantCulture)+",";                                                  //5
         sql=sql+mDepositDue.ToString()+","
           +DatabaseHandlers.DatabaseHandler.SQLBoolean(mRoundAccAmnts)+","                    //7
           +SBase.Utils.SQLString(mExpiryValue.Trim(), false)+","+((int)mVenueApps).ToString()+",@CurrencySymbol,"; // Venue App
@@ -100,16 +101,16 @@ namespace BelraBex
             + mNumberOfWorkstations.ToString(); //12
         sql = sql + "," + SBase.Utils.SQLString(mSupportType.Trim(), false) + "," + SBase.Utils.SQLString(mVersion.Trim(), false) + ","//14
             + DatabaseHandlers.DatabaseHandler.SQLBoolean(IsRental) + "," //16
-            + mAmountAcquired.ToString() + ","; //17
+            + mAmountAcquired.ToString(CultureInfo.InvariantCulture) + ","; //17
         sql = sql + SBase.Utils.SQLString(mSupportRemarks.Trim(), false) + "," + mAllocDays.ToString()+","//19
           +DatabaseHandlers.DatabaseHandler.SQLBoolean(mForceDeposit)+","//21
           +DatabaseHandlers.DatabaseHandler.SQLBoolean(mForceDepositPayment) + "," //23
           +DatabaseHandlers.DatabaseHandler.SQLBoolean(mCommAutomate)+","   //24
           + DatabaseHandlers.DatabaseHandler.SQLBoolean(mCommOnInvoice) + "," //25
           + DatabaseHandlers.DatabaseHandler.SQLBoolean(mCommOnAccomOnly) + ","; //26
-        sql = sql + mTomsaPercentage.ToString() + "," + DatabaseHandlers.DatabaseHandler.SQLBoolean(mTomsaDisplay) + "," +
+        sql = sql + mTomsaPercentage.ToString(CultureInfo.InvariantCulture) + "," + DatabaseHandlers.DatabaseHandler.SQLBoolean(mTomsaDisplay) + "," +
         mYearEnd.ToString() + "," + mPastelCategory.ToString();//30
-        if (mSkinType == Enums.SkinTypes.Skin1) sql = sql + ",1"; // Skin to use //31
+        sql = sql + (mSkinType == Enums.SkinTypes.Skin1 ? ",1" : ",0"); // Skin to use //31
         sql = sql +","+SBase.Utils.SQLString(mExportPath.Trim(), false)+","+SBase.Utils.SQLString(mChild1Text.Trim(), false)+","+SBase.Utils.SQLString(mChild2Text.Trim(), false)+","+SBase.Utils.SQLString(mChild3Text.Trim(), false)+ //35
           "," + SBase.Utils.SQLString(mReservationText1, false) //36
           + "," + SBase.Utils.SQLString(mReservationText2, false)    //37
@@ -151,13 +152,13 @@ namespace BelraBex
           + DatabaseHandlers.DatabaseHandler.SQLBoolean(mIsLite) + "," //74
           + DatabaseHandlers.DatabaseHandler.SQLBoolean(mBOSinRES) + "," //75
           + DatabaseHandlers.DatabaseHandler.SQLBoolean(mResetReserColor)+","//76
-          + mConfDepositPercentage.ToString()+","//77
+          + mConfDepositPercentage.ToString(CultureInfo.InvariantCulture)+","//77
           + mConfDepositDue.ToString()+","//78
-          + mConfPaymentPercentage.ToString()+","//79
+          + mConfPaymentPercentage.ToString(CultureInfo.InvariantCulture)+","//79
           + mConfPaymentDue.ToString() + "," //80
           + mSrvPortNo.ToString() + "," //81
-          + mLatitude.ToString() + "," //82
-          + mLongitude.ToString() + "," //83
+          + mLatitude.ToString(CultureInfo.InvariantCulture) + "," //82
+          + mLongitude.ToString(CultureInfo.InvariantCulture) + "," //83
           + DatabaseHandlers.DatabaseHandler.SQLBoolean(mInvoiceShowRateNameNonAcc) + "," //84
           + DatabaseHandlers.DatabaseHandler.SQLBoolean(mIsTrail) + "," //85
           + DatabaseHandlers.DatabaseHandler.SQLBoolean(mBOSinCMS) + "," //86
@@ -229,9 +230,9 @@ namespace BelraBex
         if (tmpStr.Length >= 1) tmpStr = tmpStr.Substring(0, tmpStr.Length - 1);
         sql = sql + "," + SBase.Utils.SQLString(tmpStr, false) + "," // 150
           + Tables.SQLString(Tables.SdVenues.Database, Tables.SdVenues.VenueType, mVenueType, true) + "," // 151
-          + mSinglesFrom.ToString() + "," // 152
-          + mDormsFrom.ToString() + "," // 153
-          + mSharingFrom.ToString() + "," // 154
+          + mSinglesFrom.ToString(CultureInfo.InvariantCulture) + "," // 152
+          + mDormsFrom.ToString(CultureInfo.InvariantCulture) + "," // 153
+          + mSharingFrom.ToString(CultureInfo.InvariantCulture) + "," // 154
           + Tables.SQLString(Tables.SdVenues.Database, Tables.SdVenues.ChildPolicy, mChildPolicy, true) + "," // 155
           + SBase.Utils.SQLSetIdStr(mStarGrading) + "," // 156
           + Tables.SQLString(Tables.SdVenues.Database, Tables.SdVenues.WebDescriptionShort, WebDescriptionShort, true) + "," // 157
@@ -381,16 +382,16 @@ namespace BelraBex
           DatabaseHandlers.DatabaseHandler.SQLBoolean(mRenovation) + "," +
           DatabaseHandlers.DatabaseHandler.SQLBoolean(mPayBeforeStay) + "," +
           DatabaseHandlers.DatabaseHandler.SQLBoolean(mSecurityDeposit) + "," +
-          mSecurityDepositAmount.ToString() + "," +
+          mSecurityDepositAmount.ToString(CultureInfo.InvariantCulture) + "," +
           Tables.SQLString(Tables.SdVenues.Database, Tables.SdVenues.AirportCode, mAirportCode, true) + "," +
-          mTransportPrice.ToString() + "," +
+          mTransportPrice.ToString(CultureInfo.InvariantCulture) + "," +
           Tables.SQLString(Tables.SdVenues.Database, Tables.SdVenues.JourneyTime, mJourneyTime, true) + "," +
           DatabaseHandlers.DatabaseHandler.SQLBoolean(mTransportArranged) + "," +
           Tables.SQLString(Tables.SdVenues.Database, Tables.SdVenues.TransportType, mTransportType, true) + "," +
           DatabaseHandlers.DatabaseHandler.SQLBoolean(mTattooRestriction) + "," +
           "@RenovationFrom,@RenovationTo," +
           DatabaseHandlers.DatabaseHandler.SQLBoolean(mHasRestaurant) + "," +
-          mBreakfastPrice.ToString() + "," +
+          mBreakfastPrice.ToString(CultureInfo.InvariantCulture) + "," +
           Tables.SQLString(Tables.SdVenues.Database, Tables.SdVenues.ReportServers, mReportServers, true) + "," +
           SBase.Utils.SQLSetIdStr(mDefaultConferenceRateNameID) + "," +
           SBase.Utils.SQLSetIdStr(mDefaultCMSCalenderView) + "," +
@@ -457,11 +458,11 @@ namespace BelraBex
                       SBase.Utils.SQLSetIdStr(ZapperCurrencyID) + "," +
                       SBase.Utils.SQLSetIDLongStr(ZapperSiteID) + "," +
           DatabaseHandlers.DatabaseHandler.SQLBoolean(mAllocateSupervisorPaymentsToWaiter) + "," +
-          ReviewTotalScore.ToString() + "," +
-          ReviewCleanScore.ToString() + "," +
-          ReviewLocationScore.ToString() + "," +
-          ReviewComfortScore.ToString() + "," +
-          ReviewValueScore.ToString() + "," +
+          ReviewTotalScore.ToString(CultureInfo.InvariantCulture) + "," +
+          ReviewCleanScore.ToString(CultureInfo.InvariantCulture) + "," +
+          ReviewLocationScore.ToString(CultureInfo.InvariantCulture) + "," +
+          ReviewComfortScore.ToString(CultureInfo.InvariantCulture) + "," +
+          ReviewValueScore.ToString(CultureInfo.InvariantCulture) + "," +
           DatabaseHandlers.DatabaseHandler.SQLBoolean(mEmployeeDoNotify) + "," +
           SBase.Utils.SQLSetIdStr(mEmployeeNotifyID) + "," +
           DatabaseHandlers.DatabaseHandler.SQLBoolean(mAutoSendAccomConfirmation) + "," +
@@ -496,7 +497,7 @@ namespace BelraBex
               "AccountID=" + SBase.Utils.SQLSetIdStr(mAccountID) //1
               + ",TimeArrive=" + SBase.Utils.SQLString(mTimeArrive.Trim(), false) +  //3
               ",TimeDepart=" + SBase.Utils.SQLString(mTimeDepart.Trim(), false) +","           //5
-              +"DepositPercentage=" + mDepositPercentage.ToString()                   //7
+              +"DepositPercentage=" + mDepositPercentage.ToString(CultureInfo.InvariantCulture)                   //7
               + ",DepositDays=" + mDepositDue.ToString() //9
               + ",RoundAccAmnts=" +                                                  //11
               DatabaseHandlers.DatabaseHandler.SQLBoolean(mRoundAccAmnts)    //13
@@ -507,7 +508,7 @@ namespace BelraBex
                   + ",SupportType = " + SBase.Utils.SQLString(mSupportType.Trim(), false) + ",Version = " +          //22
                   SBase.Utils.SQLString(mVersion.Trim(), false) + ",IsRental = " +                             //24
                   DatabaseHandlers.DatabaseHandler.SQLBoolean(mIsRental) +                      //26
-                  ",AmountAcquired = " + mAmountAcquired.ToString() +                           //28
+                  ",AmountAcquired = " + mAmountAcquired.ToString(CultureInfo.InvariantCulture) +                           //28
                   ",SupportRemarks = " +                                        //30
                   SBase.Utils.SQLString(mSupportRemarks.Trim(), false) + ",AllocationDays = " + mAllocDays.ToString()                //32
                   + ",ForceDeposit = " + DatabaseHandlers.DatabaseHandler.SQLBoolean(mForceDeposit) //34
@@ -515,11 +516,11 @@ namespace BelraBex
                   + ",CommAutomate=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(mCommAutomate)   //38
                   + ",CommOnInvoice=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(mCommOnInvoice)
                   + ",CommOnAccomOnly=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(mCommOnAccomOnly) //40
-                  + ",TomsaPercentage = " + mTomsaPercentage.ToString()                  //42
+                  + ",TomsaPercentage = " + mTomsaPercentage.ToString(CultureInfo.InvariantCulture)                  //42
                   + ",TomsaDisplay = " + DatabaseHandlers.DatabaseHandler.SQLBoolean(mTomsaDisplay)     // 44
                   + ",YearEnd = " + mYearEnd.ToString()  // 46
                   + ",PastelCatagory = " + mPastelCategory.ToString(); // 48
-        if (mSkinType == Enums.SkinTypes.Skin1) sql = sql + ",ReserSkin = 1"; // Skin to use
+        sql = sql + (mSkinType == Enums.SkinTypes.Skin1 ? ",ReserSkin = 1" : ",ReserSkin = 0"); // Skin to use
         sql = sql + ",ExportPath = " + SBase.Utils.SQLString(mExportPath.Trim(), false) + //51
               ",Child1Text = " +                            //53
               SBase.Utils.SQLString(mChild1Text.Trim(), false) + ",Child2Text = " + SBase.Utils.SQLString(mChild2Text.Trim(), false) + ",Child3Text = " + SBase.Utils.SQLString(mChild3Text.Trim(), false) + //57
@@ -596,13 +597,13 @@ namespace BelraBex
               DatabaseHandlers.DatabaseHandler.SQLBoolean(mBOSinRES) +                      //193
               ",ResetReserColor=" +                                                   //195
               DatabaseHandlers.DatabaseHandler.SQLBoolean(mResetReserColor)     //197   
-              + ",ConfDepositPercentage=" + mConfDepositPercentage.ToString()                //199
+              + ",ConfDepositPercentage=" + mConfDepositPercentage.ToString(CultureInfo.InvariantCulture)                //199
               + ",ConfDepositDays=" + mConfDepositDue.ToString()   
-              + ",ConfPaymentPercentage=" + mConfPaymentPercentage.ToString()  
+              + ",ConfPaymentPercentage=" + mConfPaymentPercentage.ToString(CultureInfo.InvariantCulture)  
               + ",ConfPaymentDays=" + mConfPaymentDue.ToString()     
               + ",SrvPortNo=" + mSrvPortNo.ToString()
-              + ",Latitude=" + mLatitude.ToString()
-              + ",Longitude=" + mLongitude.ToString()
+              + ",Latitude=" + mLatitude.ToString(CultureInfo.InvariantCulture)
+              + ",Longitude=" + mLongitude.ToString(CultureInfo.InvariantCulture)
               + ",InvoiceShowRateNameNonAcc=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(mInvoiceShowRateNameNonAcc)//203
               + ",IsTrail=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(mIsTrail)     // 205
               + ",BOSinCMS=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(mBOSinCMS) // 207
@@ -680,9 +681,9 @@ namespace BelraBex
         if (tmpStr.Length >= 1) tmpStr = tmpStr.Substring(0, tmpStr.Length - 1);
         sql = sql + ",Location=" + SBase.Utils.SQLString(tmpStr, false) +
           ",VenueType=" + Tables.SQLString(Tables.SdVenues.Database, Tables.SdVenues.VenueType, mVenueType, true)
-          + ",SinglesFrom=" + mSinglesFrom.ToString()
-          + ",DormsFrom=" + mDormsFrom.ToString()
-          + ",SharingFrom=" + mSharingFrom.ToString()
+          + ",SinglesFrom=" + mSinglesFrom.ToString(CultureInfo.InvariantCulture)
+          + ",DormsFrom=" + mDormsFrom.ToString(CultureInfo.InvariantCulture)
+          + ",SharingFrom=" + mSharingFrom.ToString(CultureInfo.InvariantCulture)
           + ",ChildPolicy=" + Tables.SQLString(Tables.SdVenues.Database, Tables.SdVenues.ChildPolicy, mChildPolicy, true)
           + ",StarGrading=" + SBase.Utils.SQLSetIdStr(mStarGrading)
           + ",WebDescriptionShort=" + Tables.SQLString(Tables.SdVenues.Database, Tables.SdVenues.WebDescriptionShort, mWebDescriptionShort, true)
@@ -829,15 +830,15 @@ namespace BelraBex
           + ",Renovation=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(mRenovation)
           + ",PayBeforeStay=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(mPayBeforeStay)
           + ",SecurityDeposit=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(mSecurityDeposit)
-          + ",SecurityDepositAmount=" + mSecurityDepositAmount.ToString()
+          + ",SecurityDepositAmount=" + mSecurityDepositAmount.ToString(CultureInfo.InvariantCulture)
           + ",AirportCode=" + Tables.SQLString(Tables.SdVenues.Database, Tables.SdVenues.AirportCode, mAirportCode, true)
-          + ",TransportPrice=" + mTransportPrice.ToString()
+          + ",TransportPrice=" + mTransportPrice.ToString(CultureInfo.InvariantCulture)
           + ",JourneyTime=" + Tables.SQLString(Tables.SdVenues.Database, Tables.SdVenues.JourneyTime, mJourneyTime, true)
           + ",TransportArranged=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(mTransportArranged)
           + ",TransportType=" + Tables.SQLString(Tables.SdVenues.Database, Tables.SdVenues.TransportType, mTransportType, true)
           + ",TattooRestriction=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(mTattooRestriction)
           + ",RenovationFrom=@RenovationFrom,RenovationTo=@RenovationTo,HasRestaurant=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(mHasRestaurant)
-          + ",BreakfastPrice=" + mBreakfastPrice.ToString()
+          + ",BreakfastPrice=" + mBreakfastPrice.ToString(CultureInfo.InvariantCulture)
           + ",ReportServers=" + SBase.Utils.SQLString(mReportServers, true)
           + ",Conference_RateNameID=" + SBase.Utils.SQLSetIdStr(mDefaultConferenceRateNameID)
           + ",DefaultCMSCalenderView=" + SBase.Utils.SQLSetIdStr(mDefaultCMSCalenderView)
@@ -904,11 +905,11 @@ namespace BelraBex
           + "',ZapperCurrencyID=" + SBase.Utils.SQLSetIdStr(ZapperCurrencyID)
           + ",ZapperSiteID=" + SBase.Utils.SQLSetIDLongStr(ZapperSiteID)
           + ",AllocateSupervisorPaymentsToWaiter=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(mAllocateSupervisorPaymentsToWaiter)
-          + ",ReviewTotalScore=" + ReviewTotalScore.ToString()
-          + ",ReviewCleanScore=" + ReviewCleanScore.ToString()
-          + ",ReviewLocationScore=" + ReviewLocationScore.ToString()
-          + ",ReviewComfortScore=" + ReviewComfortScore.ToString()
-          + ",ReviewValueScore=" + ReviewValueScore.ToString()
+          + ",ReviewTotalScore=" + ReviewTotalScore.ToString(CultureInfo.InvariantCulture)
+          + ",ReviewCleanScore=" + ReviewCleanScore.ToString(CultureInfo.InvariantCulture)
+          + ",ReviewLocationScore=" + ReviewLocationScore.ToString(CultureInfo.InvariantCulture)
+          + ",ReviewComfortScore=" + ReviewComfortScore.ToString(CultureInfo.InvariantCulture)
+          + ",ReviewValueScore=" + ReviewValueScore.ToString(CultureInfo.InvariantCulture)
           + ",EmployeeDoNotify=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(mEmployeeDoNotify)
           + ",EmployeeNotifyID=" + SBase.Utils.SQLSetIdStr(mEmployeeNotifyID)
           + ",AutoSendAccomConfirmation=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(mAutoSendAccomConfirmation)

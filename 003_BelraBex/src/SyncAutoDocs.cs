@@ -111,14 +111,14 @@ namespace BelraBex
                                             else if (reservation.OtherAccID > 0)
                                                 AccConts = SdlAccount.GetContacts(reservation.OtherAccID);
 
-                                            if (AccConts.Count > 0)
+                                            if (AccConts != null)
                                             {
                                                 foreach (SdlContact cont in AccConts)
                                                     if (!String.IsNullOrEmpty(cont.EmailAddress))
                                                         to.Add(cont.EmailAddress + ";");
                                                 if (to == null || to.Count == 0)
                                                 {
-                                                    SdlAccount acc = new SdlAccount(reservation.OtherAccID);
+                                                    SdlAccount acc = new SdlAccount(reservation.AgentID > 0 ? reservation.AgentID : reservation.OtherAccID);
                                                     if (!String.IsNullOrEmpty(acc.emailAddress))
                                                         to.Add(acc.emailAddress);
                                                 }
