@@ -32,11 +32,8 @@ namespace Tests
         public void ChargeIsSavedUnderACultureWithADecimalComma()
         {
             int res = addReservation();
-            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
-            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
             SdhTransaction charge = new SdhTransaction { ReservationID = res, ProductID = 801, Amount = 100, Tax1 = 13 };
-            try { Assert.True(charge.SaveResTran(1)); }
-            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+            TestDb.InCulture("de-DE", () => Assert.True(charge.SaveResTran(1)));
 
             Assert.Equal("100.0000 13.0000 14.9400", TestDb.Value("SELECT CONCAT(Amount,' ',Tax1,' ',Tax1Perc) FROM SdTransactions WHERE TransactionID={0}", charge.TransactionID));
         }

@@ -142,10 +142,7 @@ namespace Tests
             TestDb.Folder("test-out");
             SdlDB.Execute("UPDATE SdVenues SET Version='old' WHERE VenueID=800");
             SdlCache.ResetAll();
-            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
-            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
-            try { Assert.True(SyncSHD.Sync()); }
-            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+            TestDb.InCulture("de-DE", () => Assert.True(SyncSHD.Sync()));
             Assert.Equal(typeof(SdlVenueInfo).Assembly.GetName().Version.ToString(), TestDb.Value("SELECT Version FROM SdVenues WHERE VenueID=800"));
 
             Directory.Delete("test-out", true);

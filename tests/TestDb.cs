@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using BelraBex;
 using Xunit;
 
@@ -34,6 +36,15 @@ namespace Tests
             if (Directory.Exists(pPath)) Directory.Delete(pPath, true);
             Directory.CreateDirectory(pPath);
             return pPath;
+        }
+
+        /// <summary>Runs the action with the thread's culture set to the named one.</summary>
+        public static void InCulture(string pCulture, Action pAction)
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo(pCulture);
+            try { pAction(); }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
         }
 
         public static object Value(string pSql, params object[] pArgs)

@@ -65,6 +65,7 @@ namespace Tests
             int cash = tran(4, "IsCashSale=1");
             tran(4, "ReservationID=1");
             Assert.Equal(new[] { cash.ToString() }, column(web.GetCasualSalesReport(day(4), day(4)), "TransactionID"));
+            TestDb.InCulture("th-TH", () => Assert.Equal(new[] { cash.ToString() }, column(web.GetCasualSalesReport(day(4), day(4)), "TransactionID")));
 
             int card = tran(5, "UserID=5, PaymentTypeID=800");
             tran(5, "UserID=5, ProductID=801");

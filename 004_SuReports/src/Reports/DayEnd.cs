@@ -50,7 +50,7 @@ namespace SuReports.Day_End
             return ReportQuery.Run("SELECT COALESCE(pt.Name, pay.Name, 'Other') AS Name, COUNT(*) AS Transactions, SUM(t.Amount) AS Amount, SUM(t.Tax1) AS Tax" +
                                    " FROM SdTransactions t LEFT JOIN SdProducts p ON p.ProductID=t.ProductID LEFT JOIN SdProductTypes pt ON pt.ProductTypeID=p.ProductTypeID" +
                                    " LEFT JOIN SdPaymentTypes pay ON pay.PaymentTypeID=t.PaymentTypeID WHERE t.Cancel_TransactionID IS NULL AND t.InHouse_DayEnd={0}" +
-                                   " GROUP BY Name ORDER BY Name", pReconID);
+                                   " GROUP BY COALESCE(pt.Name, pay.Name, 'Other') ORDER BY Name", pReconID);
         }
     }
 

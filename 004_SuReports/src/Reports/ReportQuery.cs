@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using BelraBex;
 
@@ -25,7 +26,7 @@ namespace SuReports
 
         private static object sqlValue(object pValue)
         {
-            if (pValue is DateTime) return "'" + ((DateTime)pValue).ToString("yyyy-MM-dd HH:mm:ss") + "'";
+            if (pValue is DateTime) return "'" + ((DateTime)pValue).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + "'";
             if (pValue is bool) return SdlDB.SQLBoolean((bool)pValue);
             if (pValue is string) return SBase.Utils.SQLString((string)pValue, false);
             return pValue;
