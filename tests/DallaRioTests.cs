@@ -102,7 +102,7 @@ namespace Tests
             Assert.True(res.LoadByCRSFolio(crsFolio, 800));
             Assert.Equal("100.0000 50.0000 25.0000", TestDb.Value("SELECT CONCAT(Child1pp,' ',Child2pp,' ',Child3pp) FROM SdCustomRates WHERE CustomRateID={0}", res.CustomRateID));
             Assert.Equal(new[] { "0 500.0000", "0 500.0000", "7 20.0000", "7 20.0000" },
-                         SdlDB.Query("SELECT CONCAT(IFNULL(ExpenseTypeID,0),' ',Amount) FROM SdTransactions WHERE ReservationID=" + res.ReservationID + " ORDER BY ExpenseTypeID, DateEffective", r => r.GetString(0)));
+                         SdlDB.Query("SELECT CONCAT(IFNULL(ExpenseTypeID,0),' ',Amount) FROM SdTransactions WHERE CRS_TransactionID IN (" + crsFolio + "," + (crsFolio + 1) + ") ORDER BY ExpenseTypeID, DateEffective", r => r.GetString(0)));
         }
 
         [Fact]
