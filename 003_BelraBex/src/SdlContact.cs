@@ -67,7 +67,7 @@ namespace BelraBex
                     reservation.LoadByCRSFolio(review.CRSFolio, review.VenueID);
                     SdlDB.Execute("INSERT INTO SdGuestReviews (ReviewID, VenueID, ReservationID, ContactID, ReviewDate, Score, Comments) VALUES (" +
                                   review.ReviewID + "," + review.VenueID + "," + SdlDB.SQLSetIdStr(reservation.ReservationID) + "," + SdlDB.SQLSetIdStr(reservation.ContactID) + ",'" +
-                                  review.ReviewDate.ToString("yyyy-MM-dd HH:mm:ss") + "'," + review.Score.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," +
+                                  review.ReviewDate.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "'," + review.Score.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," +
                                   SBase.Utils.SQLString(review.Comments, true) + ")");
                 }
                 return true;

@@ -100,7 +100,7 @@ namespace BelraBex
         public int CountReservationsOnProduct1(DateTime pArrival, DateTime pDeparture, string pTimeArrive, string pTimeDepart, int pProductID, int pReservationID)
         {
             return Utils.CountRows("SdReservations", "WHERE IsActive=1 AND IsTempStorage=0 AND ProductID=" + pProductID + " AND ReservationID<>" + pReservationID +
-                                   " AND DateArrival<'" + pDeparture.ToString("yyyy-MM-dd") + "' AND DateDepart>'" + pArrival.ToString("yyyy-MM-dd") + "'");
+                                   " AND DateArrival<'" + pDeparture.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture) + "' AND DateDepart>'" + pArrival.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture) + "'");
         }
 
         /// <summary>Reservations in temp storage whose room has become free leave temp storage.</summary>
