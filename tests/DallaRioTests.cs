@@ -66,7 +66,7 @@ namespace Tests
         public void DownloadMakesTheReservationWithContactsAndNightlyTransactionsAndMarksItTaken()
         {
             int crsFolio = folio();
-            string folder = crsFolder(pending(crsFolio, new SPMS2CRS.SdlContact { FirstName = "Dora", LastName = "Download", Email = "dora@guest.example" },
+            string folder = crsFolder(pending(crsFolio, new SPMS2CRS.SdlContact { FirstName = "Dora", LastName = "Download", Email = "dora@guest.example", CCardType = "VISA" },
                                                         new SPMS2CRS.SdlContact { FirstName = "Dan", LastName = "Download" }));
 
             List<string> messages = runInterface(folder);
@@ -75,6 +75,7 @@ namespace Tests
             Assert.True(res.LoadByCRSFolio(crsFolio, 800));
             Assert.Equal(new[] { "Dora Download", "Dan Download" }, res.Contacts.Select(SdlCache.DisplayName));
             Assert.Equal(res.Contacts[0].ContactID, res.ContactID);
+            Assert.Equal((int)SBase.Enums.CreditCardTypes.Visa, res.Contacts[0].CCardTypeID);
             Assert.Equal(new DateTime(2027, 5, 3), res.DateDeparture);
             Assert.Equal(new[] { "2027-05-01 1000.0000 130.0000", "2027-05-02 1000.0000 130.0000" },
                          SdlDB.Query("SELECT CONCAT(DATE(DateEffective),' ',Amount,' ',Tax1) FROM SdTransactions WHERE ReservationID=" + res.ReservationID + " ORDER BY DateEffective", r => r.GetString(0)));

@@ -16,7 +16,7 @@ namespace SBase
         public enum InvoiceType { Custom }
         public enum ActivityCategory { ModSetup }
         public enum AccountTypes { IntGroundHandler }
-        public enum CreditCardTypes { Unknown, Visa, MasterCard, Amex, Diners }
+        public enum CreditCardTypes { Unknown, MasterCard, Visa, Amex, Diners }
         public enum ExternalBookingSource { Loyalty = 1, Staah, Synxis, Booking, NightsBridge, Expedia, Agoda, TripAdvisor, Sabre, MyAllocator, TravelBook, HostelWorld }
     }
 }
