@@ -65,6 +65,19 @@ namespace Tests
             Assert.Contains("To: agent" + agent + "@agent.example", File.ReadAllText(Directory.GetFiles(Mail).Single()));
         }
 
+        [Fact]
+        public void AutoDocsReturnsFalseWhenAMailCannotBeSent()
+        {
+            setRule(1, 47);
+            int res = addGuest(47, 49, "UPDATE SdContacts SET EmailAddress='n/a' WHERE ContactID={0};");
+            bool? sent = null;
+            System.Threading.Thread sync = new System.Threading.Thread(() => sent = SyncAutoDocs.Sync());
+            sync.Start();
+            sync.Join();
+            SdlDB.Execute("DELETE FROM SdReservations WHERE ReservationID=" + res);
+            Assert.Equal(false, sent);
+        }
+
         [Theory]
         [InlineData(1, 0)] // arrivals in 60 days
         [InlineData(3, 1)] // departures 80 days ago

@@ -29,6 +29,7 @@ namespace BelraBex
             catch (ThreadAbortException)
             {
                 Debug.Print("Thread Aborted!");
+                Thread.ResetAbort();
             }
             catch (Exception ex)
             {
