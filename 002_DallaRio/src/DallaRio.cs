@@ -143,7 +143,7 @@ namespace DallaRio
                         SdhReservation PMSReservation = SdlDB.DBServer.LoadReservation1(PMSRes);
                         
                         //Reservation Sanity Check, Needs to have Reservation ID greater than 0 and contains at least one Contact
-                        if (PMSReservation.ReservationID > 0 && PMSReservation.Contacts != null && PMSReservation.Contacts.ToList().Count > 0)
+                        if (PMSReservation.ReservationID > 0 && PMSReservation.Contacts != null && PMSReservation.Contacts.Count > 0)
                         {
                             writeLog("Uploading Reservation - (" + PMSReservation.ReservationID + " - " + PMSReservation.CRSFolio + ")", null);
 
@@ -475,9 +475,9 @@ namespace DallaRio
                         if (T.IsAccommodation)
                         {
                             if (T.LevyRule == 2)
-                                newTran.Amount = (T.Amount - T.LevyTotal) / (decimal)T.Nights;
+                                newTran.Amount = (T.Amount - T.LevyTotal) / T.Nights;
                             else
-                                newTran.Amount = T.Amount / (decimal)T.Nights;
+                                newTran.Amount = T.Amount / T.Nights;
 
                             newTran.Quantity = Convert.ToInt16(T.Adults + T.Child1 + T.Child2 + T.Child3);
                         }
@@ -542,7 +542,7 @@ namespace DallaRio
                                 newTran.Tax1ID = SdlDB.DBServer.GetProductTaxID(newTran.ProductID);
 
                             if (T.IsAccommodation)
-                                newTran.Tax1 = T.Tax / (decimal)T.Nights;
+                                newTran.Tax1 = T.Tax / T.Nights;
                             else
                                 newTran.Tax1 = T.Tax;
 
@@ -786,7 +786,7 @@ namespace DallaRio
             if (pForeignCurrency == null || pForeignCurrency.ExchangeRate <= 0 || pForeignCurrency.ExchangeRateDate.Date < SdlCache.GetForexDate().Date || pForeignCurrency.ExchangeRateDate.Date < DateTime.Today.Date)
             {
                 //Foreign Payments but no valid currency rate setup!
-                BelraBex.CurrencyCode vCurrencyCode = SdlCache.GetCurrencyCode((int)pRes.CurrencyNumber);
+                BelraBex.CurrencyCode vCurrencyCode = SdlCache.GetCurrencyCode(pRes.CurrencyNumber);
 
                 string vWarnMess = "Exchange rate \"" + vCurrencyCode.Code + "\" (" + vCurrencyCode.Symbol + ") is not setup or missing for this reservation." +
                                   "\nPlease setup the exchange rate and then update the transactions.";
@@ -807,8 +807,6 @@ namespace DallaRio
 
         private void doTranCurrencyExchange(ref SdhTransaction pPmsTran, SdhCurrency pCurrency)
         {
-            const decimal decOne = (decimal)1.0;
-
             if (pCurrency == null || SdlCache.GetForexDate().Date < DateTime.Today.Date)
             {
                 this.writeForeignExchangeDebugLog(string.Format("doTranCurrencyExchange: {0}: Setting all to Zero. pCurrency={1}",
@@ -821,10 +819,10 @@ namespace DallaRio
                 return;
             }
 
-            var exchangeRate = pCurrency.ExchangeRate > 0 ? (decimal) pCurrency.ExchangeRate : decOne;
+            var exchangeRate = pCurrency.ExchangeRate > 0 ? (decimal) pCurrency.ExchangeRate : 1m;
 
             this.writeForeignExchangeDebugLog(string.Format("doTranCurrencyExchange: {0}: UnitPrice {1} @ {2} = {3}",
-                                               pPmsTran.Comments, pPmsTran.UnitPrice, pCurrency.ExchangeRate, pPmsTran.UnitPrice / (decimal)exchangeRate));
+                                               pPmsTran.Comments, pPmsTran.UnitPrice, pCurrency.ExchangeRate, pPmsTran.UnitPrice / exchangeRate));
 
             pPmsTran.UnitPrice /= exchangeRate;
             pPmsTran.Amount /= exchangeRate;
@@ -1565,8 +1563,7 @@ namespace DallaRio
                         }
                         if (zintGroundHandler <= 0)
                         {
-                            BelraBex.SdlAccount newG = new BelraBex.SdlAccount();
-                            newG = SdlDB.DBServer.LoadAccount(-1);
+                            BelraBex.SdlAccount newG = SdlDB.DBServer.LoadAccount(-1);
                             newG.name = vIntGroundHandler.Trim();
                             newG.CompanyName = vIntGroundHandler.Trim();
                             newG.accountTypeID = (int)Enums.AccountTypes.IntGroundHandler;
@@ -2261,13 +2258,13 @@ namespace DallaRio
                                 contact.Comment = info.Reservation.Contacts[I].SpecialRequirements;
 
                             if (info.Reservation.Contacts[I].CCardType.Trim().ToUpper() == "MASTERCARD")
-                                contact.CCardTypeID = 1;
+                                contact.CCardTypeID = (int)Enums.CreditCardTypes.MasterCard;
                             else if (info.Reservation.Contacts[I].CCardType.Trim().ToUpper() == "VISA")
-                                contact.CCardTypeID = 2;
+                                contact.CCardTypeID = (int)Enums.CreditCardTypes.Visa;
                             else if (info.Reservation.Contacts[I].CCardType.Trim().ToUpper() == "AMERICAN EXPRESS")
-                                contact.CCardTypeID = 3;
+                                contact.CCardTypeID = (int)Enums.CreditCardTypes.Amex;
                             else if (info.Reservation.Contacts[I].CCardType.ToUpper() == "DINERS")
-                                contact.CCardTypeID = 4;
+                                contact.CCardTypeID = (int)Enums.CreditCardTypes.Diners;
 
                             if (!string.IsNullOrEmpty(info.Reservation.Contacts[I].CCardNumber))
                                 contact.CCardNumber = info.Reservation.Contacts[I].CCardNumber;

@@ -57,7 +57,7 @@ namespace BelraBex {
 							}
 						}
 					}
-					if ((int)mTransactionType == 0) {
+					if (mTransactionType == Enums.TransactionTypes.Normal) {
 						if ((pPaymentID <= 0) && (pProductID <= 0) && (mLevyID <= 0)) {
 							return false;
 						}
@@ -85,7 +85,7 @@ namespace BelraBex {
 					}
 
 					//add the description to the comments field.
-					if ((int)mTransactionType == 0) {
+					if (mTransactionType == Enums.TransactionTypes.Normal) {
 						if ((mComments == null) || (mComments.Trim().Length == 0)) {
 							if (mProductID > 0) {
 								foreach (SdhProduct formProduct in SdlCache.Products) {
@@ -119,7 +119,7 @@ namespace BelraBex {
 								case 2:
 									mComments = "Commission on Folio " + mReservationID.ToString();
 									break;
-								case 3:
+								case (int)Enums.ExpenseTypes.RetainedCredit:
 									break;
 							}
 						}
@@ -148,13 +148,13 @@ namespace BelraBex {
 					}
 
 					mLevyTrans = null;
-					if ((int)mTransactionType == 0 && !isRefund) {
+					if (mTransactionType == Enums.TransactionTypes.Normal && !isRefund) {
 						if (!pExcludeLevies && mProductID > 0 && CancelTransactionID <= 0) {
 							//Generate levy transactions here and return a list of SdhTransaction items.
 							mLevyTrans = GenerateLevyTrans(this, ref mAmount, ref mTax1);
 						}
 
-						if (pCheckNegative && mPaymentTypeID > 0 && mAmount > 0M && !IsCancelled && !mIsTransferred && PaymentTypeID != 20) {
+						if (pCheckNegative && mPaymentTypeID > 0 && mAmount > 0M && !IsCancelled && !mIsTransferred && PaymentTypeID != (int)Enums.PaymentTypes.OnlineCommission) {
 							mAmount = -mAmount;
 							mTax1 = -mTax1;
 						}
@@ -596,8 +596,8 @@ namespace BelraBex {
 			    tPosTerminalsTable = tPosTerminals.Tables[0];
 			
 			if(tPosTerminalsTable.Rows != null)
-				foreach(object obj in tPosTerminalsTable.Rows) {
-					iPosTerminalId = Convert.ToInt32(((DataRow)obj)[0]);
+				foreach(DataRow row in tPosTerminalsTable.Rows) {
+					iPosTerminalId = Convert.ToInt32(row[0]);
 				}
 			
 			return iPosTerminalId;
