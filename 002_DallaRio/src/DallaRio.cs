@@ -291,7 +291,7 @@ namespace DallaRio
         {
             bool saveAccommOnly = false;
 
-            bool pIsPackage = false;
+            bool resIsPackage = false;
             bool firstPackageCalc = true;
 
             try
@@ -361,17 +361,17 @@ namespace DallaRio
                 #endregion
 
                 #region Setup Package
-                bool pIntlPayments1 = false;
+                bool intlPayments = false;
 
-                SdhCurrency pCurrency = null;
+                SdhCurrency currency = null;
 
                 if (UnChangedRes == null)
                 {
                     if (pDoForeignCurrency)
                     {
-                        pIntlPayments1 = doCurrencyExchangeChecks(pCurrencies, pRes, out pCurrency);
+                        intlPayments = doCurrencyExchangeChecks(pCurrencies, pRes, out currency);
                         this.writeForeignExchangeDebugLog(string.Format("2   doCurrencyExchangeChecks: {0}, {1}, {2}",
-                                                           pIntlPayments1, pCurrency?.Name??string.Empty, pCurrency?.ExchangeRate??0));
+                                                           intlPayments, currency?.Name??string.Empty, currency?.ExchangeRate??0));
                     }
                 }
                 #endregion
@@ -380,7 +380,7 @@ namespace DallaRio
                 foreach (SdlTransaction T in pTrans)
                 {
                     this.writeForeignExchangeDebugLog(string.Format("Transaction {0}, {1}, {2}",
-                                                       T.ProductID, T.Comments, pIntlPayments1));
+                                                       T.ProductID, T.Comments, intlPayments));
 
                     bool isPackage = false;
                     #region Determine Package or Non-Package
@@ -390,18 +390,18 @@ namespace DallaRio
                         {
                             if (firstPackageCalc)
                             {
-                                isPackage = pIsPackage = SdlDB.DBServer.IsPackage1(pRes.RateNameID, pRes.CustomRateID);
+                                isPackage = resIsPackage = SdlDB.DBServer.IsPackage1(pRes.RateNameID, pRes.CustomRateID);
                                 firstPackageCalc = false;
                             }
                             else
-                                isPackage = pIsPackage;
+                                isPackage = resIsPackage;
                         }
                     }
                     else
                         isPackage = SdlCache.GetRateIsPackage(T.RateNameID);
                     #endregion
 
-                    int pProductID = T.ProductID;
+                    int productID = T.ProductID;
                     #region ProductType Autocreate
                     //If selecting an extra product from transactions
                     if (T.IsProduct && !T.IsAccommodation)
@@ -409,16 +409,16 @@ namespace DallaRio
                         if (T.ExtraProductTypeName == "?")
                             T.ExtraProductTypeName = "Unknown";
 
-                        int pProductTypeID = SdlCache.CreateProductTypeID(T.ExtraProductTypeName);
-                        if (pProductTypeID <= 0)
+                        int productTypeID = SdlCache.CreateProductTypeID(T.ExtraProductTypeName);
+                        if (productTypeID <= 0)
                         {
                             this.writeForeignExchangeDebugLog("Could not save product type (" + T.ExtraProductTypeName + ")");
                             this.writeLog("Could not save product type (" + T.ExtraProductTypeName + "), will try again later", null);
                             return false;
                         }
 
-                        pProductID = SdlCache.CreateProductID(T.ExtraProductName, T.ExtraProductDescription, pProductTypeID);
-                        if (pProductID <= 0)
+                        productID = SdlCache.CreateProductID(T.ExtraProductName, T.ExtraProductDescription, productTypeID);
+                        if (productID <= 0)
                         {
                             this.writeForeignExchangeDebugLog("Could not save product (" + T.ExtraProductName + " - " + T.ExtraProductDescription + ")");
                             this.writeLog("Could not save product (" + T.ExtraProductName + " - " + T.ExtraProductDescription + "), will try again later", null);
@@ -438,7 +438,7 @@ namespace DallaRio
                         newTran.CRS_DateCreated = T.DateCreated;
                         newTran.CRS_TransactionID = T.TransactionID;
 
-                        newTran.ProductID = pProductID;
+                        newTran.ProductID = productID;
 
                         synchExpense(ref newTran, T);
 
@@ -548,8 +548,8 @@ namespace DallaRio
 
                         }
 
-                        if (pIntlPayments1)
-                            this.doTranCurrencyExchange(ref newTran, pCurrency);
+                        if (intlPayments)
+                            this.doTranCurrencyExchange(ref newTran, currency);
 
                         this.writeForeignExchangeDebugLog("Saving Transaction (" + newTran.Comments + ")");
 
@@ -1449,11 +1449,11 @@ namespace DallaRio
 
                 if (!pIsUpload)
                 {
-                    const string vShlId1Prefix = "reservation created by venue - ";
+                    const string venueRemarksPrefix = "reservation created by venue - ";
                     //Link venue names to reservations where empty, downloaded from web
                     if (CRSRes.FromVenueID > 0)
                     {
-                        if (string.IsNullOrEmpty(PMSRes.Remarks) || !PMSRes.Remarks.Contains(vShlId1Prefix))
+                        if (string.IsNullOrEmpty(PMSRes.Remarks) || !PMSRes.Remarks.Contains(venueRemarksPrefix))
                         {
                             int[] venueIds = new int[1] { CRSRes.FromVenueID };
                             string[] venueData = null;
@@ -1471,7 +1471,7 @@ namespace DallaRio
                                             if (arrVenues != null && arrVenues.Length > 1)
                                             {
                                                 string vCurRem = PMSRes.Remarks;
-                                                PMSRes.Remarks = vShlId1Prefix + arrVenues[1] + (!string.IsNullOrEmpty(vCurRem) ? "\r\n" + vCurRem : string.Empty);
+                                                PMSRes.Remarks = venueRemarksPrefix + arrVenues[1] + (!string.IsNullOrEmpty(vCurRem) ? "\r\n" + vCurRem : string.Empty);
                                             }
                                         }
                                     }
@@ -1546,7 +1546,7 @@ namespace DallaRio
                     CRSRes.InternationalGroundHandler = SdlDB.DBServer.GetAccountName(PMSRes.IntTourOperatorID);
                 else
                 {
-                    int zintGroundHandler = -1;
+                    int intGroundHandlerID = -1;
                     string vIntGroundHandler = CRSRes.InternationalGroundHandler;
                     if (!string.IsNullOrEmpty(vIntGroundHandler))
                     {
@@ -1556,23 +1556,23 @@ namespace DallaRio
                             {
                                 if (S.mName.ToUpper().Trim() == vIntGroundHandler.ToUpper().Trim())
                                 {
-                                    zintGroundHandler = S.mAccountID;
+                                    intGroundHandlerID = S.mAccountID;
                                     break;
                                 }
                             }
                         }
-                        if (zintGroundHandler <= 0)
+                        if (intGroundHandlerID <= 0)
                         {
                             BelraBex.SdlAccount newG = SdlDB.DBServer.LoadAccount(-1);
                             newG.name = vIntGroundHandler.Trim();
                             newG.CompanyName = vIntGroundHandler.Trim();
                             newG.accountTypeID = (int)Enums.AccountTypes.IntGroundHandler;
                             SdlDB.DBServer.SaveAccount(ref newG, SdlCache.ActiveVenueInterfaceUserID);
-                            zintGroundHandler = newG.accountID;
+                            intGroundHandlerID = newG.accountID;
                             SdlCache.Accounts = SdlDB.DBServer.LoadAllAccounts();
                         }
                     }
-                    PMSRes.IntTourOperatorID = zintGroundHandler;
+                    PMSRes.IntTourOperatorID = intGroundHandlerID;
                 }
 
                 if (pIsUpload)
@@ -1613,7 +1613,7 @@ namespace DallaRio
                     PMSRes.CRS_GroupID = CRSRes.CRS_GroupID;
                 #endregion
 
-                int zAccountID = -1;
+                int updatedAccountID = -1;
 
                 #region Account Resposible For
                 //Account Resposible
@@ -1621,7 +1621,7 @@ namespace DallaRio
                     CRSRes.BookedByName = SdlDB.DBServer.GetAccountName(PMSRes.OtherAccID);
                 else
                 {
-                    int zinOtherAccountID = -1;
+                    int otherAccountID = -1;
                     string vOtherAccountName = CRSRes.BookedByName.Trim();
                     if (vOtherAccountName.ToUpper().Trim() != "" && vOtherAccountName.ToUpper().Trim() != "<GUEST>")
                     {
@@ -1631,7 +1631,7 @@ namespace DallaRio
                             {
                                 if (S.mName.ToUpper().Trim() == vOtherAccountName.ToUpper().Trim())
                                 {
-                                    zinOtherAccountID = S.mAccountID;
+                                    otherAccountID = S.mAccountID;
                                     if (CRSRes.AccountInfos != null && CRSRes.AccountInfos.Count > 0)
                                     {
                                         foreach (SPMS2CRS.SdlAccount.AccountInfo AI in CRSRes.AccountInfos)
@@ -1671,7 +1671,7 @@ namespace DallaRio
                                                     newA.companyRegNumber = AI.EresCompanyNum;
 
                                                 if (SdlDB.DBServer.SaveAccount(ref newA, SdlCache.ActiveVenueInterfaceUserID))
-                                                    zAccountID = S.mAccountID;
+                                                    updatedAccountID = S.mAccountID;
 
                                                 SdlCache.Accounts = SdlDB.DBServer.LoadAllAccounts();
                                                 break;
@@ -1684,7 +1684,7 @@ namespace DallaRio
                             }
                         }
                         //Account is not in table, create it!
-                        if (zinOtherAccountID <= 0)
+                        if (otherAccountID <= 0)
                         {
                             BelraBex.SdlAccount newA = SdlDB.DBServer.LoadAccount(-1);
                             if (CRSRes.AccountInfos != null && CRSRes.AccountInfos.Count > 0)
@@ -1720,11 +1720,11 @@ namespace DallaRio
                                 newA.accountTypeID = (int)Enums.AccountTypes.IntGroundHandler;
                             }
                             SdlDB.DBServer.SaveAccount(ref newA, SdlCache.ActiveVenueInterfaceUserID);
-                            zinOtherAccountID = newA.accountID;
+                            otherAccountID = newA.accountID;
                             SdlCache.Accounts = SdlDB.DBServer.LoadAllAccounts();
                         }
                     }
-                    PMSRes.OtherAccID = zinOtherAccountID;
+                    PMSRes.OtherAccID = otherAccountID;
                 }
                 #endregion
 
@@ -1850,8 +1850,8 @@ namespace DallaRio
                     }
 
                     //Calculate from sent prices or from account commission rate
-                    SdhTransactionGenerate pTr = SdlDB.DBServer.LoadTransactionGenerate(SdlCache.ActiveTerminal.TerminalNo);
-                    PMSRes.RateTotal = SdlDB.DBServer.GetReservationRateAmount(ref pTr, PMSRes);
+                    SdhTransactionGenerate tranGenerate = SdlDB.DBServer.LoadTransactionGenerate(SdlCache.ActiveTerminal.TerminalNo);
+                    PMSRes.RateTotal = SdlDB.DBServer.GetReservationRateAmount(ref tranGenerate, PMSRes);
                 }
                 #endregion
 
@@ -1927,7 +1927,7 @@ namespace DallaRio
                     CRSRes.PayByName = SdlDB.DBServer.GetAccountName(PMSRes.AgentID);
                 else
                 {
-                    int zAgentID = -1;
+                    int agentID = -1;
                     string vAccName = CRSRes.PayByName.Trim();
                     if (vAccName.ToUpper().Trim() != "" && vAccName.ToUpper().Trim() != "<GUEST>")
                     {
@@ -1937,8 +1937,8 @@ namespace DallaRio
                             {
                                 if (S.mName.ToUpper().Trim() == vAccName.ToUpper().Trim())
                                 {
-                                    zAgentID = S.mAccountID;
-                                    if (CRSRes.DateArrival >= System.DateTime.Today && zAccountID != S.mAccountID)
+                                    agentID = S.mAccountID;
+                                    if (CRSRes.DateArrival >= System.DateTime.Today && updatedAccountID != S.mAccountID)
                                     {
                                         if (CRSRes.AccountInfos != null && CRSRes.AccountInfos.Count > 0)
                                         {
@@ -1989,7 +1989,7 @@ namespace DallaRio
                             }
                         }
                         //Account is not in table, create it!
-                        if (zAgentID <= 0)
+                        if (agentID <= 0)
                         {
                             BelraBex.SdlAccount newA = SdlDB.DBServer.LoadAccount(-1);
                             if (CRSRes.AccountInfos != null && CRSRes.AccountInfos.Count > 0)
@@ -2025,11 +2025,11 @@ namespace DallaRio
                                 newA.accountTypeID = (int)Enums.AccountTypes.IntGroundHandler;
                             }
                             SdlDB.DBServer.SaveAccount(ref newA, SdlCache.ActiveVenueInterfaceUserID);
-                            zAgentID = newA.accountID;
+                            agentID = newA.accountID;
                             SdlCache.Accounts = SdlDB.DBServer.LoadAllAccounts();
                         }
                     }
-                    PMSRes.AgentID = zAgentID;
+                    PMSRes.AgentID = agentID;
 
                     if (PMSRes.AgentID > 0 && PMSRes.PaymentContactID <= 0)
                     {
