@@ -1,5 +1,5 @@
 -- The PMS database: the tables and columns the program reads and writes.
--- Load into an empty database:  mysql pms < 003_BelraBex/Database/schema.sql
+-- Load into an empty database:  mysql pms < BelraBex/Database/schema.sql
 
 CREATE TABLE SdVenues (
   VenueID INT NOT NULL PRIMARY KEY,
